@@ -1,0 +1,9 @@
+using System.Runtime.Serialization;
+
+namespace Autodesk.Social.Services.Files.ServiceContracts
+{
+    [DataContract(Namespace = ServiceNamespaces.FilesService)]
+    public partial class CorruptFileFault
+    {
+    }
+}

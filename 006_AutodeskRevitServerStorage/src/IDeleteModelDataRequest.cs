@@ -1,0 +1,25 @@
+using System;
+
+namespace Autodesk.RevitServer.Storage
+{
+    /// <summary>
+    /// This interface wraps the parameters used to delete the data content.
+    /// </summary>
+    public interface IDeleteModelDataRequest : IRequest
+    {
+        /// <summary>
+        /// The unique identifier of the project.
+        /// </summary>
+        Guid ProjectId { get; set; }
+
+        /// <summary>
+        /// The unique identifier of the model.
+        /// </summary>
+        Guid ModelId { get; set; }
+
+        /// <summary>
+        /// The type of the data.
+        /// </summary>
+        string Key { get; set; }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+
+namespace Autodesk.RevitServer.Storage
+{
+    /// <summary>
+    /// Contains all the information to process a put model data request.
+    /// </summary>
+    public class PutPublishModelDataRequest : IPutPublishModelDataRequest
+    {
+        /// <summary>
+        /// Metadata is always non-null; validation requires ModelId, Key and ContentType, with no
+        /// project id.
+        /// </summary>
+        public PutPublishModelDataRequest()
+        {
+            Metadata = new Dictionary<string, object>();
+        }
+
+        /// <summary>
+        /// Gets or sets the model id for the data.
+        /// </summary>
+        public Guid ModelId { get; set; }
+
+        /// <summary>
+        /// Gets or sets the key for the data.
+        /// </summary>
+        public string Key { get; set; }
+
+        /// <summary>
+        /// Gets or sets the content type defining the media type for the data.
+        /// </summary>
+        public string ContentType { get; set; }
+
+        /// <summary>
+        /// Gets additional request metadata
+        /// </summary>
+        public IDictionary<string, object> Metadata { get; private set; }
+    }
+}
