@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.Dorvanex.Configuration;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Microsoft.Practices.Unity.Configuration;
 
 namespace Autodesk.Dorvanex

@@ -2,7 +2,7 @@ namespace Autodesk.Dorvanex
 {
     using System;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Represents a concrete type that supports <see cref="IExecutionContext" />

@@ -1,6 +1,6 @@
 namespace Autodesk.Dorvanex.Caching
 {
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Provides helper methods for accessing an object cache within a <see cref="IExecutionContext" /> instance.

@@ -1,6 +1,6 @@
 namespace Autodesk.Dorvanex.Configuration
 {
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Microsoft.Practices.Unity.Configuration;
 
     /// <summary>

@@ -3,7 +3,9 @@ namespace Autodesk.Dorvanex.Diagnostics
     using System;
     using Autodesk.Dorvanex;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Lifetime;
+    using Unity.Resolution;
 
     /// <summary>
     /// Provides extensions to facilitate working with <see cref="LogItem"/> registered
