@@ -122,7 +122,7 @@ namespace Autodesk.Dorvanex.Diagnostics
                             if (v != null)
                             {
                                 DescribeProperties(sbTmp, level + 1, v);
-                                builder.AppendFormat("{0}{1}: " + Environment.NewLine + sbTmp, sb, pi.Name);
+                                builder.AppendFormat("{0}{1}: " + Environment.NewLine, sb, pi.Name).Append(sbTmp);
                             }
                             exceptionOccurred = false;
                         }
