@@ -6,23 +6,23 @@ set -u
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 mkdir -p .servers
-started=()
+# The servers are shared by every checkout on this machine and left running; .ci/run stops them.
+exec 9> /tmp/backend-test-servers.lock
+flock 9
 if [ ! -d .servers/pydeps/flask_cors ]; then
   mkdir -p .servers/pydeps && cp -r /usr/lib/python3/dist-packages/flask_cors .servers/pydeps/
 fi
 if ! (echo > /dev/tcp/127.0.0.1/5005) 2>/dev/null; then
-  PYTHONPATH=.servers/pydeps moto_server -H 127.0.0.1 -p 5005 > .servers/moto.log 2>&1 &
-  started+=($!)
+  PYTHONPATH=.servers/pydeps setsid moto_server -H 127.0.0.1 -p 5005 > .servers/moto.log 2>&1 < /dev/null &
 fi
 if ! (echo > /dev/tcp/127.0.0.1/5984) 2>/dev/null; then
   [ -x node_modules/.bin/pouchdb-server ] || npm install --no-audit --no-fund > .servers/npm.log 2>&1
-  (cd .servers && ../node_modules/.bin/pouchdb-server --in-memory -o 127.0.0.1 -p 5984 > pouchdb.log 2>&1) &
-  started+=($!)
+  (cd .servers && setsid ../node_modules/.bin/pouchdb-server --in-memory -o 127.0.0.1 -p 5984 > pouchdb.log 2>&1 < /dev/null &)
 fi
-trap '[ ${#started[@]} -gt 0 ] && kill "${started[@]}" 2>/dev/null' EXIT
 for port in 5005 5984; do
   for i in $(seq 1 60); do (echo > /dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 1; done
 done
+exec 9>&-
 
 dotnet build Backend.sln -c Release -nologo -v q || exit 1
 out=tests/bin/Release
