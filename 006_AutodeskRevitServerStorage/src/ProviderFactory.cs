@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Unity.Configuration;
 using Autodesk.RevitServer.Storage.Configuration;
 using Autodesk.RevitServer.Storage.FileSystem;

@@ -4,6 +4,7 @@ using Autodesk.RevitServer.Storage.S3;
 using System;
 using System.Collections.Generic;
 using Autodesk.RevitServer.Storage.Configuration;
+using Unity.Injection;
 namespace Autodesk.RevitServer.Storage
 {
     /// <summary>
@@ -29,7 +30,7 @@ namespace Autodesk.RevitServer.Storage
             {
                 // Configuration is read only when no provider came in the properties; "fileSystem"
                 // is used when the section names no default provider.
-                Provider defaultProvider = StorageConfiguration.Section.DefaultProvider;
+                DefaultProviderElement defaultProvider = StorageConfiguration.Section.DefaultProvider;
                 provider = (defaultProvider != null) ? defaultProvider.Provider : "fileSystem";
             }
 
@@ -39,11 +40,11 @@ namespace Autodesk.RevitServer.Storage
             {
                 // TryRegisterType leaves any existing IDataStorage registration in place, so a
                 // provider registered earlier in the container wins over this choice.
-                context.Container.TryRegisterType<IDataStorage, S3DataStorage>(new Microsoft.Practices.Unity.InjectionMember[0]);
+                context.Container.TryRegisterType<IDataStorage, S3DataStorage>(new InjectionMember[0]);
             }
             else if (provider == "fileSystem")
             {
-                context.Container.TryRegisterType<IDataStorage, FileSystemDataStorage>(new Microsoft.Practices.Unity.InjectionMember[0]);
+                context.Container.TryRegisterType<IDataStorage, FileSystemDataStorage>(new InjectionMember[0]);
             }
             else
             {
@@ -56,8 +57,8 @@ namespace Autodesk.RevitServer.Storage
             if (obj1a == null)
             {
                 context.Container.TryRegisterType<IStreamHasher, StreamHasher>(
-                    new Microsoft.Practices.Unity.InjectionMember[]
-                        { new Microsoft.Practices.Unity.InjectionConstructor(S3HashingAlgorithm.MD5) });
+                    new InjectionMember[]
+                        { new InjectionConstructor(S3HashingAlgorithm.MD5) });
             }
             else
             {
@@ -67,8 +68,8 @@ namespace Autodesk.RevitServer.Storage
                 {
                     S3HashingAlgorithm hashAlgorithm = (S3HashingAlgorithm)obj1a;
                     context.Container.TryRegisterType<IStreamHasher, StreamHasher>(
-                        new Microsoft.Practices.Unity.InjectionMember[]
-                            { new Microsoft.Practices.Unity.InjectionConstructor(hashAlgorithm) });
+                        new InjectionMember[]
+                            { new InjectionConstructor(hashAlgorithm) });
                 }
                 else
                 {

@@ -1,5 +1,5 @@
 using System;
-using Microsoft.Practices.TransientFaultHandling;
+using Microsoft.Practices.EnterpriseLibrary.TransientFaultHandling;
 using Amazon.S3;
 
 
@@ -12,7 +12,7 @@ namespace Autodesk.RevitServer.Storage.S3
     {
         public bool IsTransient(Exception ex)
         {
-            var result = Microsoft.Practices.TransientFaultHandling.RetryPolicy.DefaultExponential.ErrorDetectionStrategy.IsTransient(ex);
+            var result = RetryPolicy.DefaultExponential.ErrorDetectionStrategy.IsTransient(ex);
 
             if (!result)
             {
