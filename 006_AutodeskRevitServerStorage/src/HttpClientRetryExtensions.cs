@@ -162,14 +162,13 @@ namespace Autodesk.RevitServer.Storage
                 response = results;
 
             }
-            // This catch clause will not be hit unless none of requests in the retry policy succeed
-            catch (HttpRequestException)
+            // This catch clause will not be hit unless none of requests in the retry policy succeed;
+            // when no attempt produced a response the exception propagates.
+            catch (HttpRequestException) when (response != null)
             {
             }
 
-            // After exhausted retries this is the last failing response rather than an exception;
-            // it stays null only if no attempt produced one, and other exception types still
-            // propagate.
+            // After exhausted retries this is the last failing response rather than an exception.
             return response;
         }
     }

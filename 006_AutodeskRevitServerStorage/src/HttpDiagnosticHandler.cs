@@ -73,11 +73,11 @@ namespace Autodesk.RevitServer.Storage
                 {
                     // Failures log at Error with the exception; successes, including HTTP error
                     // statuses, log only at Debug.
-                    _logger.Log(LogLevel.Error, new EventId(0), eventMessage, exception, null);
+                    _logger.Log(LogLevel.Error, new EventId(0), eventMessage, exception, (e, ex) => string.Join(", ", e));
                 }
                 else
                 {
-                    _logger.Log(LogLevel.Debug, new EventId(0), eventMessage, null, null);
+                    _logger.Log(LogLevel.Debug, new EventId(0), eventMessage, null, (e, ex) => string.Join(", ", e));
                 }
             }
 

@@ -1,13 +1,16 @@
 // Stand-in for Microsoft.Practices.Unity.Configuration (the Unity configuration package, which is not
 // served for Unity 5): a configuration section that keeps its XML, and LoadConfiguration, which applies
 // the unnamed <container>'s <register type mapTo name> elements with their <lifetime> to a container.
-// Type names are assembly-qualified or an <alias>'s name.
+// Type names are assembly-qualified or an <alias>'s name. A <constructor> with <param name value/> children picks the
+// constructor with those parameter names and passes the values, converted to the parameter types.
 using System;
+using System.ComponentModel;
 using System.Configuration;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using Unity;
+using Unity.Injection;
 using Unity.Lifetime;
 
 namespace Microsoft.Practices.Unity.Configuration
@@ -38,9 +41,21 @@ namespace Microsoft.Practices.Unity.Configuration
                 var from = typeOf((string)register.Attribute("type"));
                 var mapTo = (string)register.Attribute("mapTo");
                 var lifetime = register.Elements().FirstOrDefault(e => e.Name.LocalName == "lifetime");
-                container.RegisterType(from, mapTo == null ? from : typeOf(mapTo), (string)register.Attribute("name"),
-                    lifetime == null ? null : CreateLifetime((string)lifetime.Attribute("type"), typeOf));
+                var to = mapTo == null ? from : typeOf(mapTo);
+                var constructor = register.Elements().FirstOrDefault(e => e.Name.LocalName == "constructor");
+                container.RegisterType(from, to, (string)register.Attribute("name"),
+                    lifetime == null ? null : CreateLifetime((string)lifetime.Attribute("type"), typeOf),
+                    constructor == null ? new InjectionMember[0] : new InjectionMember[] { CreateConstructor(to, constructor) });
             }
+        }
+
+        private static InjectionConstructor CreateConstructor(Type type, XElement constructor)
+        {
+            var values = constructor.Elements().Where(e => e.Name.LocalName == "param").ToList();
+            var ctor = type.GetConstructors().First(c => c.GetParameters().Select(p => p.Name)
+                .SequenceEqual(values.Select(v => (string)v.Attribute("name"))));
+            return new InjectionConstructor(ctor.GetParameters().Zip(values, (p, v) =>
+                TypeDescriptor.GetConverter(p.ParameterType).ConvertFromInvariantString((string)v.Attribute("value"))).ToArray());
         }
 
         private static ITypeLifetimeManager CreateLifetime(string name, Func<string, Type> typeOf)

@@ -41,6 +41,12 @@ namespace Autodesk.RevitServer.Storage.S3
                                 .SetFipsEndpoint(request)
                                 .SetRegionEndpoint(region)
                                 .Build();
+            string serviceUrl = StorageConfiguration.Section.S3.Region.ServiceUrl;
+            if (!string.IsNullOrEmpty(serviceUrl))
+            {
+                awsS3Config.ServiceURL = serviceUrl;
+                awsS3Config.ForcePathStyle = true;
+            }
             return CreateS3Client(awsCredentials, awsS3Config);
         }
 

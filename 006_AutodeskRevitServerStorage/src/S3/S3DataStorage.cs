@@ -259,7 +259,7 @@ namespace Autodesk.RevitServer.Storage.S3
                                                 handled = true;
                                             }
 
-                                            _logger.LogError($"GetMultipleFilesAsync ({maxDownloadThreadNum} concurrent downloads), {request.KeyPathMapping.Count} files of model {request.ModelId}, error {(handled ? "handled" : "unhandled")}", x);
+                                            _logger.LogError(x, $"GetMultipleFilesAsync ({maxDownloadThreadNum} concurrent downloads), {request.KeyPathMapping.Count} files of model {request.ModelId}, error {(handled ? "handled" : "unhandled")}");
                                             return handled;
                                         });
                                         // Each handled reset halves the width, for example 32 to
@@ -298,7 +298,7 @@ namespace Autodesk.RevitServer.Storage.S3
                     ae.Handle(x =>
                     {
                         bool handled = x is WebException;
-                        _logger.LogError($"GetMultipleFilesAsync (retry loop), {request.KeyPathMapping.Count} files of model {request.ModelId}, error {(handled ? "handled" : "unhandled")}", x);
+                        _logger.LogError(x, $"GetMultipleFilesAsync (retry loop), {request.KeyPathMapping.Count} files of model {request.ModelId}, error {(handled ? "handled" : "unhandled")}");
                         return handled;
                     });
                 }
@@ -409,7 +409,7 @@ namespace Autodesk.RevitServer.Storage.S3
             catch (HttpRequestException ex)
             {
                 string msg = $"GetFileAsync (HTTP): CorrelationId = {correlationId}, CFID = {cfId}, HTTP Request Exception Error encountered.";
-                _logger.LogError(msg, ex);
+                _logger.LogError(ex, msg);
                 // if no response exists, it wasn't an actual status exception, just rethrow
                 if(response == null)
                 {
@@ -422,7 +422,7 @@ namespace Autodesk.RevitServer.Storage.S3
             catch (Exception ex)
             {
                 string msg = $"GetFileAsync (HTTP): CorrelationId = {correlationId}, CFID = {cfId}, Download Unsuccessful, deleting target file.";
-                _logger.LogWarning(msg, ex);
+                _logger.LogWarning(ex, msg);
 
                 try
                 {
@@ -515,7 +515,7 @@ namespace Autodesk.RevitServer.Storage.S3
             catch (HttpRequestException ex)
             {
                 string message = $"GetStreamASync (AWSSDK) CorrelationId = {correlationId}, hash does not agree on download after many retries.  Please investigate possible network error";
-                _logger.LogError(message, ex);
+                _logger.LogError(ex, message);
                 throw new HttpRequestStatusException(HttpStatusCode.BadGateway, "hash does not agree on download after many retries.  Please investigate possible network error");
             }
         }
@@ -558,7 +558,7 @@ namespace Autodesk.RevitServer.Storage.S3
             catch (Exception ex)
             {
                 string message = $"GetMessageResultAsync (CorrelationId = {correlationId}): ";
-                _logger.LogError(message, ex);
+                _logger.LogError(ex, message);
                 throw new HttpRequestStatusException(HttpStatusCode.InternalServerError, "An error occured retrieving message result from S3.");
             }
 
@@ -723,9 +723,7 @@ namespace Autodesk.RevitServer.Storage.S3
                 string bucket = GetBucketName(request);
                 string key = CreateKey(request.ProjectId, request.ModelId, request.Key);
                 cancellationToken.ThrowIfCancellationRequested();
-                // The delete task is not awaited, so the returned task completes before S3 has
-                // acted on the delete, and any delete error is not seen by the caller.
-                s3Client.DeleteObjectAsync(bucket, key, cancellationToken);
+                s3Client.DeleteObjectAsync(bucket, key, cancellationToken).GetAwaiter().GetResult();
             }, cancellationToken).ConfigureAwait(false);
         }
 
@@ -753,7 +751,7 @@ namespace Autodesk.RevitServer.Storage.S3
             catch (HttpRequestException ex)
             {
                 string msg = $"DeleteStramAsync (HTTP), CorrelationId = {correlationId}";
-                _logger.LogError(msg, ex);
+                _logger.LogError(ex, msg);
                 // if no response exists, it wasn't an actual status exception, just rethrow
                 if (response != null)
                 {
@@ -808,7 +806,7 @@ namespace Autodesk.RevitServer.Storage.S3
             catch (AmazonS3Exception ex)
             {
                 string msg = $"PutDataAsync (AWSSDK), CorrelationId = {correlationId}";
-                _logger.LogError(msg, ex);
+                _logger.LogError(ex, msg);
                 throw new HttpRequestStatusException(HttpStatusCode.BadGateway, ($"MD5 digest does not agree on upload after many retries.  Please investigate possible network error"));
             }
         }
@@ -854,7 +852,7 @@ namespace Autodesk.RevitServer.Storage.S3
             catch (Exception ex)
             {
                 string msg = $"PutResultASync (AWSSDK), CorrelationId = {correlationId}:  An error occurred uploading message result to S3.";
-                _logger.LogError(msg, ex);
+                _logger.LogError(ex, msg);
                 throw new HttpRequestStatusException(HttpStatusCode.InternalServerError, msg);
             }
         }
@@ -992,7 +990,7 @@ namespace Autodesk.RevitServer.Storage.S3
             catch (Exception ex)
             {
                 string msg = $"ApplyHash: Correlation Id {correlationId} Algorithm {md5Header}";
-                _logger.LogError(msg, ex);
+                _logger.LogError(ex, msg);
                 throw;
             }
         }

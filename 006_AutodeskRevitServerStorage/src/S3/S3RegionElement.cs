@@ -24,5 +24,12 @@ namespace Autodesk.RevitServer.Storage.S3
         /// </value>
         [ConfigurationProperty("bucketName", IsRequired = false)]
         public string BucketName => (string)this["bucketName"];
+
+        /// <summary>
+        /// Gets the URL of an S3 server other than Amazon's (e.g. http://127.0.0.1:5005), reached with
+        /// path-style addressing; empty for Amazon's own endpoint of the region.
+        /// </summary>
+        [ConfigurationProperty("serviceUrl", IsRequired = false)]
+        public string ServiceUrl => (string)this["serviceUrl"];
     }
 }
