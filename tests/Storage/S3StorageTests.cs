@@ -54,6 +54,14 @@ namespace Tests.Storage
             Assert.Contains(Logger.Entries, e => e.Level == LogLevel.Warning && e.Exception == error);
         }
 
+        [Fact]
+        public async Task DeleteModelDataReportsTheStoresError()
+        {
+            var delete = new DeleteModelDataRequest { ProjectId = ProjectId, ModelId = ModelId, Key = "gone" };
+            delete.Metadata[MetadataTags.DataLocation] = "no-such-bucket";
+            await Assert.ThrowsAsync<AmazonS3Exception>(() => Storage.DeleteStreamAsync(delete));
+        }
+
         /// <summary>The default retry options, with short waits.</summary>
         private class QuickRetries : S3ClientFactory, IS3ClientFactory
         {
