@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
@@ -120,8 +121,21 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy
                 return null;
             }
 
+            /// <summary>
+            /// A buffered reply larger than the binding's quota is refused with QuotaExceededException,
+            /// as WCF does (Mono's channel reads it whole without that check).
+            /// </summary>
             public void AfterReceiveReply(ref Message reply, object correlationState)
             {
+                var binding = (BasicHttpBinding)action.Binding;
+                object value;
+                long length;
+                if (binding.TransferMode == TransferMode.Buffered && reply.Properties.TryGetValue(HttpResponseMessageProperty.Name, out value) &&
+                    long.TryParse(((HttpResponseMessageProperty)value).Headers[HttpResponseHeader.ContentLength], out length) &&
+                    length > binding.MaxReceivedMessageSize)
+                {
+                    throw new QuotaExceededException("The reply of " + length + " bytes exceeds the buffered quota of " + binding.MaxReceivedMessageSize + " bytes.");
+                }
             }
 
             public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime)
