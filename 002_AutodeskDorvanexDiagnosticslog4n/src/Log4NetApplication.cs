@@ -1,5 +1,7 @@
 using Autodesk.Dorvanex;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
+using Unity.Lifetime;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,17 +30,17 @@ namespace Autodesk.Dorvanex.Diagnostics.log4net
             {
                 // The diagnostics and analytics loggers are container singletons; the named logger
                 // below gets a new instance on each resolve.
-                context.Container.RegisterType<ILog, Log>("DorvanexDiagnostics", new ContainerControlledLifetimeManager(), new InjectionConstructor("DorvanexDiagnostics"));
+                context.Container.RegisterType<ILog, Logging.log4net.Old.Log>("DorvanexDiagnostics", new ContainerControlledLifetimeManager(), new InjectionConstructor("DorvanexDiagnostics"));
             }
 
             if (!context.Container.IsRegistered<ILog>("DorvanexNamed"))
             {
-                context.Container.RegisterType<ILog, Log>("DorvanexNamed", new InjectionConstructor("DorvanexNamed"));
+                context.Container.RegisterType<ILog, Logging.log4net.Old.Log>("DorvanexNamed", new InjectionConstructor("DorvanexNamed"));
             }
 
             if (!context.Container.IsRegistered<ILog>("DorvanexAnalytics"))
             {
-                context.Container.RegisterType<ILog, Log>("DorvanexAnalytics", new ContainerControlledLifetimeManager(), new InjectionConstructor("DorvanexAnalytics"));
+                context.Container.RegisterType<ILog, Logging.log4net.Old.Log>("DorvanexAnalytics", new ContainerControlledLifetimeManager(), new InjectionConstructor("DorvanexAnalytics"));
             }
 
             string sectionName = GetSectionName(properties);

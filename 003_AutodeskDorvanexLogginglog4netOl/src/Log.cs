@@ -651,7 +651,7 @@ namespace Autodesk.Dorvanex.Logging.log4net.Old
 
             // When GetLogData returns a string-keyed dictionary, its fields become top-level and
             // "duration" is added beside them; otherwise the data is wrapped under "message".
-            var logData = LogManager.GetLogData(message);
+            var logData = Diagnostics.log4net.DiagnosticsLayout.GetLogData(message);
             var messageBag = logData as IDictionary<string, object>;
 
             if (messageBag != null)

@@ -126,7 +126,7 @@ namespace Autodesk.Dorvanex.Logging.log4net.Old.Layout
             }
 
             dict["exception"] = ex.GetType().Name;
-            dict["data"] = LogManager.GetLogData(ex);
+            dict["data"] = Diagnostics.log4net.DiagnosticsLayout.GetLogData(ex);
         }
 
         private void AddMessageObjectProperties(object message, Dictionary<string, object> dict)
@@ -160,7 +160,7 @@ namespace Autodesk.Dorvanex.Logging.log4net.Old.Layout
              * the MessageObject into it as the value. */
             else
             {
-                dict["message"] = LogManager.GetLogData(message);
+                dict["message"] = Diagnostics.log4net.DiagnosticsLayout.GetLogData(message);
             }
         }
 
