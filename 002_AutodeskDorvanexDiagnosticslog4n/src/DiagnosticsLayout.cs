@@ -140,8 +140,8 @@ namespace Autodesk.Dorvanex.Diagnostics.log4net
             dict[Keys.Level] = loggingEvent.Level.DisplayName;
             dict[Keys.Logger] = loggingEvent.LoggerName;
 
-            // Order matters: event properties are added with Add and come first, then message and
-            // exception entries overwrite any keys with the same name.
+            // Order matters: event properties come first, then message and exception entries
+            // overwrite any keys with the same name.
             AddLoggingEventProperties(loggingEvent.GetProperties(), dict);
             AddMessageObjectProperties(loggingEvent.MessageObject, dict);
             AddExceptionObjectProperties(loggingEvent.ExceptionObject, dict);
@@ -151,15 +151,14 @@ namespace Autodesk.Dorvanex.Diagnostics.log4net
         {
             foreach (DictionaryEntry entry in propertiesDictionary)
             {
-                // A property named the same as timestamp, level or logger makes Add throw, because
-                // those keys are already present.
+                // A property named the same as timestamp, level or logger replaces that field.
                 string key = entry.Key.ToString();
 
                 // Do not log log4net internal stuff
                 if (key != null && !key.StartsWith("log4net:"))
                 {
                     object val = entry.Value == null ? null : entry.Value;
-                    dict.Add(key, val);
+                    dict[key] = val;
                 }
             }
         }

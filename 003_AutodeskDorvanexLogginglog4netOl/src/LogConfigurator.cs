@@ -1,6 +1,7 @@
 namespace Autodesk.Dorvanex.Logging.log4net.Old
 {
     using System;
+    using System.Configuration;
     using System.IO;
     using System.Net;
 
@@ -70,7 +71,9 @@ namespace Autodesk.Dorvanex.Logging.log4net.Old
             // See http://stackoverflow.com/questions/4233962/how-to-get-running-amazon-ec2-instances-dns-name-under-linux-or-c-sharp
             try
             {
-                var request = WebRequest.Create("http://169.254.169.254/latest/meta-data/local-hostname");
+                // The appSettings key MetadataHostNameUrl replaces the metadata address, e.g. on a
+                // machine that is not in the cloud.
+                var request = WebRequest.Create(ConfigurationManager.AppSettings["MetadataHostNameUrl"] ?? "http://169.254.169.254/latest/meta-data/local-hostname");
                 // A short timeout bounds the delay Configure adds on machines where this address
                 // does not answer.
                 request.Timeout = 1000;

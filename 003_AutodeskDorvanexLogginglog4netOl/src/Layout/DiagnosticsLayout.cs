@@ -96,8 +96,7 @@ namespace Autodesk.Dorvanex.Logging.log4net.Old.Layout
 
         private void AddLoggingEventProperties(global::log4net.Util.PropertiesDictionary propertiesDictionary, Dictionary<string, object> dict)
         {
-            // Dictionary.Add throws on a duplicate key, so each property name must be unique in
-            // the event's properties.
+            // A property named the same as timestamp, level or logger replaces that field.
             foreach (DictionaryEntry pair in propertiesDictionary)
             {
                 // pair.Key.ToString() throws on a null key before the null check below can see it.
@@ -110,7 +109,7 @@ namespace Autodesk.Dorvanex.Logging.log4net.Old.Layout
                 }
 
                 var value = pair.Value == null ? null : pair.Value;
-                dict.Add(key, value);
+                dict[key] = value;
             }
         }
 
