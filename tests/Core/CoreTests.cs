@@ -84,7 +84,8 @@ namespace Tests.Core
         [Fact]
         public void LoggerGettersGiveNullLogsUntilOneIsRegistered()
         {
-            using (var context = ApplicationServices.Context.CreateChildContext())
+            // A container of its own: other tests register loggers on the process-wide context.
+            using (var context = new Autodesk.Dorvanex.ExecutionContext(new UnityContainer()))
             {
                 Assert.Same(NullLog.Log, context.GetLogger());
                 Assert.Same(NullLog.Log, context.GetLogger("x"));
@@ -99,8 +100,6 @@ namespace Tests.Core
                 context.GetAnalyticsLogger().InfoFormat("{0} {1}", "a", 2);
                 Assert.Equal("Info a 2", ((MemoryLog)context.GetAnalyticsLogger()).Lines.Single());
 
-                Assert.Same(context.GetLogItem(), context.GetLogItem());
-                Assert.NotSame(context.GetNewLogItem(), context.GetNewLogItem());
             }
         }
 
@@ -114,6 +113,8 @@ namespace Tests.Core
                 using (context.StartTimer()) { }
                 context.GetLogger().Info(item);
                 Assert.True(item.Properties.ContainsKey("duration"));
+                Assert.Same(item, context.GetLogItem());
+                Assert.NotSame(context.GetNewLogItem(), context.GetNewLogItem());
             }
             var uri = new UriStringBuilder("http://127.0.0.1/a?x=1");
             uri.QueryComponents.Add("y", "2");
