@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System;
 using System.Collections;
+using Castle.MicroKernel;
 using Castle.Windsor;
 using Castle.Windsor.Configuration;
 using Castle.Windsor.Configuration.Interpreters;
@@ -48,7 +49,7 @@ namespace Autodesk.Social.Core.InversionOfControl
 
         public override T Resolve<T>(IDictionary arguments)
         {
-            return _Container.Resolve<T>(arguments);
+            return _Container.Resolve<T>(_ToArguments(arguments));
         }
 
 
@@ -73,7 +74,20 @@ namespace Autodesk.Social.Core.InversionOfControl
 
         public override T Resolve<T>(string key, IDictionary arguments)
         {
-            return _Container.Resolve<T>(key, arguments);
+            return _Container.Resolve<T>(key, _ToArguments(arguments));
+        }
+
+        /// <summary>
+        /// Windsor takes its resolve arguments as Arguments; the entries are copied over as they are.
+        /// </summary>
+        private static Arguments _ToArguments(IDictionary arguments)
+        {
+            var result = new Arguments();
+            foreach (DictionaryEntry entry in arguments)
+            {
+                result.Add(entry.Key, entry.Value);
+            }
+            return result;
         }
 
         public override void Release(object instance)

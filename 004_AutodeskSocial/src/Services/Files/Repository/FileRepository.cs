@@ -10,7 +10,7 @@ namespace Autodesk.Social.Services.Files.Repository
     {
         #region Public
 
-        protected FileRepository(IDocumentDatabaseFactory databaseFactory, IDatabaseSettings settings, IQueryFactory queryFactory)
+        public FileRepository(IDocumentDatabaseFactory databaseFactory, IDatabaseSettings settings, IQueryFactory queryFactory)
             : base(databaseFactory, settings, queryFactory)
         {
         }
@@ -18,20 +18,13 @@ namespace Autodesk.Social.Services.Files.Repository
 
         public void CreateFile(File file)
         {
-            var docFields = new Dictionary<string, object>() { { TypeFieldName, typeof(File).ToString() } };
-            if (file.Attributes != null)
-            {
-                foreach (var pair in file.Attributes)
-                    docFields.Add(pair.Key, pair.Value);
-            }
-
-            DocumentCreationInfo docInfo = this.GetDatabase().CreateDocument(file, docFields);
+            DocumentCreationInfo docInfo = this.GetDatabase().CreateDocument(file, _GetDocumentFields(file));
             file.SetIdFromDocumentCreation(docInfo.Id, docInfo.Revision);
         }
 
         public void RestoreFile(File file)
         {
-            this.GetDatabase().CreateDocumentWithId(file.Id, file);
+            this.GetDatabase().CreateDocumentWithId(file.Id, file, _GetDocumentFields(file));
         }
 
         public void UpdateFile(File file)
@@ -72,15 +65,24 @@ namespace Autodesk.Social.Services.Files.Repository
             Dictionary<string, object> attributesToMatch = new Dictionary<string, object>()
             { {TypeFieldName, typeof(File).ToString()}, { File.FieldName_UploadStatus, status } };
             IDocumentDatabaseQuery query = this.QueryFactory.CreateMultipleFieldQuery(attributesToMatch);
-            return this.ExecuteQuery<File>(query);
+            return this.ExecuteQuery<File>(query, null);
         }
 
         #endregion
         #region Private Methods
+        private static Dictionary<string, object> _GetDocumentFields(File file)
+        {
+            // As in UpdateObjectInDatabase: the type is set after the attributes are copied, so a
+            // restored record that still carries its "type" keeps it.
+            var docFields = file.Attributes != null ? new Dictionary<string, object>(file.Attributes) : new Dictionary<string, object>();
+            docFields[TypeFieldName] = typeof(File).ToString();
+            return docFields;
+        }
+
         private bool _DeleteObjectByIdAndRevision(string id, string revision)
         {
             IDocumentDatabaseQuery query = QueryFactory.CreateByDocumentIdAndRevisionQuery(id, revision);
-            IEnumerable<IDocument> docs = query.Execute(GetDatabase());
+            IEnumerable<IDocument> docs = query.Execute(GetDatabase(), null);
             if (docs.Count() > 1)
             {
                 throw new FilesException("Multiple documents matched the same docId and revision");
