@@ -342,6 +342,7 @@ namespace Autodesk.Social.Services.Files
                 ScopingId = scopingId,
                 Attributes = attributes,
                 CreationTime = DateTime.UtcNow,
+                LastUploadTime = DateTime.UtcNow,
                 Size = length,
                 UploadStatus = UploadStatus.Uploading,
             };

@@ -27,7 +27,7 @@ namespace Autodesk.Social.Services.Files.Internals
         {
             get
             {
-                if (FilesConfig.S3Storage != null)
+                if (FilesConfig.S3Storage.ElementInformation.IsPresent)
                 {
                     return FilesConfig.S3Storage;
                 }

@@ -41,7 +41,15 @@ namespace Autodesk.Social.Services.Files.Internals
                     UploadId = context.FileBeingSaved.Id,
                     Attributes = context.FileBeingSaved.Attributes
                 };
-                _SendCallbackRequest(context.CallbackUrl, callbackData);
+                try
+                {
+                    _SendCallbackRequest(context.CallbackUrl, callbackData);
+                }
+                catch (System.Exception e)
+                {
+                    // A callback that cannot be delivered leaves the upload's outcome as it is.
+                    Logger.ErrorFormat("Callback failed for {0} with fileId {1}: {2}", context.CallbackUrl, callbackData.UploadId, e);
+                }
             }
         }
 

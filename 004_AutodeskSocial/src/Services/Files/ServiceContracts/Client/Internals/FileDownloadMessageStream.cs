@@ -8,19 +8,19 @@ namespace Autodesk.Social.Services.Files.ServiceContracts.Client.Internals {
     
     [DebuggerStepThrough()]
     [GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
-    [MessageContractAttribute(WrapperName="FileDownloadMessageStream", WrapperNamespace="http://autodesk.com/files/2009/01", IsWrapped=true)]
+    [MessageContractAttribute(WrapperName="FileDownloadMessageStream", WrapperNamespace="http://services.example/files/2009/01", IsWrapped=true)]
     public class FileDownloadMessageStream : System.IDisposable {
         
-        [MessageHeaderAttribute(Namespace="http://autodesk.com/files/2009/01")]
+        [MessageHeaderAttribute(Namespace="http://services.example/files/2009/01")]
         public System.Collections.Generic.Dictionary<string, object> Attributes;
         
-        [MessageHeaderAttribute(Namespace="http://autodesk.com/files/2009/01")]
+        [MessageHeaderAttribute(Namespace="http://services.example/files/2009/01")]
         public string FileId;
         
-        [MessageHeaderAttribute(Namespace="http://autodesk.com/files/2009/01")]
+        [MessageHeaderAttribute(Namespace="http://services.example/files/2009/01")]
         public long StreamLength;
         
-        [MessageBodyMemberAttribute(Namespace="http://autodesk.com/files/2009/01", Order=0)]
+        [MessageBodyMemberAttribute(Namespace="http://services.example/files/2009/01", Order=0)]
         public System.IO.Stream Stream;
         
         public FileDownloadMessageStream() {
@@ -41,7 +41,7 @@ namespace Autodesk.Social.Services.Files.ServiceContracts.Client.Internals {
         }
     }
 
-    [System.Runtime.Serialization.DataContractAttribute(Name="FileElement", Namespace="http://autodesk.com/files/2009/01")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="FileElement", Namespace="http://services.example/files/2009/01")]
     [DebuggerStepThrough()]
     [GeneratedCodeAttribute("System.Runtime.Serialization", "3.0.0.0")]
     public class FileElement : object, System.Runtime.Serialization.IExtensibleDataObject {
@@ -118,7 +118,7 @@ namespace Autodesk.Social.Services.Files.ServiceContracts.Client.Internals {
         }
     }
 
-    [System.Runtime.Serialization.DataContractAttribute(Name="FileFault", Namespace="http://autodesk.com/files/2009/01")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="FileFault", Namespace="http://services.example/files/2009/01")]
     [DebuggerStepThrough()]
     [GeneratedCodeAttribute("System.Runtime.Serialization", "3.0.0.0")]
     public class FileFault : object, System.Runtime.Serialization.IExtensibleDataObject {
@@ -135,7 +135,7 @@ namespace Autodesk.Social.Services.Files.ServiceContracts.Client.Internals {
         }
     }
 
-    [System.Runtime.Serialization.DataContractAttribute(Name="NotFoundFault", Namespace="http://autodesk.com/files/2009/01")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="NotFoundFault", Namespace="http://services.example/files/2009/01")]
     [DebuggerStepThrough()]
     [GeneratedCodeAttribute("System.Runtime.Serialization", "3.0.0.0")]
     public class NotFoundFault : object, System.Runtime.Serialization.IExtensibleDataObject {
@@ -152,7 +152,7 @@ namespace Autodesk.Social.Services.Files.ServiceContracts.Client.Internals {
         }
     }
 
-    [System.Runtime.Serialization.DataContractAttribute(Name="CorruptFileFault", Namespace="http://autodesk.com/files/2009/01")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="CorruptFileFault", Namespace="http://services.example/files/2009/01")]
     [DebuggerStepThrough()]
     [GeneratedCodeAttribute("System.Runtime.Serialization", "3.0.0.0")]
     public class CorruptFileFault : object, System.Runtime.Serialization.IExtensibleDataObject {
@@ -169,7 +169,7 @@ namespace Autodesk.Social.Services.Files.ServiceContracts.Client.Internals {
         }
     }
 
-    [System.Runtime.Serialization.DataContractAttribute(Name="FileTooLargeFault", Namespace="http://autodesk.com/files/2009/01")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="FileTooLargeFault", Namespace="http://services.example/files/2009/01")]
     [DebuggerStepThrough()]
     [GeneratedCodeAttribute("System.Runtime.Serialization", "3.0.0.0")]
     public class FileTooLargeFault : object, System.Runtime.Serialization.IExtensibleDataObject {
@@ -186,7 +186,7 @@ namespace Autodesk.Social.Services.Files.ServiceContracts.Client.Internals {
         }
     }
 
-    [System.Runtime.Serialization.DataContractAttribute(Name="FileNotYetAvailableFault", Namespace="http://autodesk.com/files/2009/01")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="FileNotYetAvailableFault", Namespace="http://services.example/files/2009/01")]
     [DebuggerStepThrough()]
     [GeneratedCodeAttribute("System.Runtime.Serialization", "3.0.0.0")]
     public class FileNotYetAvailableFault : object, System.Runtime.Serialization.IExtensibleDataObject {
@@ -244,13 +244,13 @@ namespace Autodesk.Social.Services.Files.ServiceContracts.Client.Internals {
     
     [DebuggerStepThrough()]
     [GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
-    [MessageContractAttribute(WrapperName="FileUploadMessage", WrapperNamespace="http://autodesk.com/files/2009/01", IsWrapped=true)]
+    [MessageContractAttribute(WrapperName="FileUploadMessage", WrapperNamespace="http://services.example/files/2009/01", IsWrapped=true)]
     public class FileUploadMessage {
         
-        [MessageHeaderAttribute(Namespace="http://autodesk.com/files/2009/01")]
+        [MessageHeaderAttribute(Namespace="http://services.example/files/2009/01")]
         public string UploadId;
         
-        [MessageBodyMemberAttribute(Namespace="http://autodesk.com/files/2009/01", Order=0)]
+        [MessageBodyMemberAttribute(Namespace="http://services.example/files/2009/01", Order=0)]
         public System.IO.Stream Stream;
         
         public FileUploadMessage() {
@@ -273,22 +273,22 @@ namespace Autodesk.Social.Services.Files.ServiceContracts.Client.Internals {
     
     [DebuggerStepThrough()]
     [GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
-    [MessageContractAttribute(WrapperName="SynchronousFileUploadMessage", WrapperNamespace="http://autodesk.com/files/2009/01", IsWrapped=true)]
+    [MessageContractAttribute(WrapperName="SynchronousFileUploadMessage", WrapperNamespace="http://services.example/files/2009/01", IsWrapped=true)]
     public class SynchronousFileUploadMessage {
         
-        [MessageHeaderAttribute(Namespace="http://autodesk.com/files/2009/01")]
+        [MessageHeaderAttribute(Namespace="http://services.example/files/2009/01")]
         public string ApplicationId;
         
-        [MessageHeaderAttribute(Namespace="http://autodesk.com/files/2009/01")]
+        [MessageHeaderAttribute(Namespace="http://services.example/files/2009/01")]
         public System.Collections.Generic.Dictionary<string, object> Attributes;
         
-        [MessageHeaderAttribute(Namespace="http://autodesk.com/files/2009/01")]
+        [MessageHeaderAttribute(Namespace="http://services.example/files/2009/01")]
         public long ContentLength;
         
-        [MessageHeaderAttribute(Namespace="http://autodesk.com/files/2009/01")]
+        [MessageHeaderAttribute(Namespace="http://services.example/files/2009/01")]
         public string ScopingId;
         
-        [MessageBodyMemberAttribute(Namespace="http://autodesk.com/files/2009/01", Order=0)]
+        [MessageBodyMemberAttribute(Namespace="http://services.example/files/2009/01", Order=0)]
         public System.IO.Stream Stream;
         
         public SynchronousFileUploadMessage() {
@@ -305,10 +305,10 @@ namespace Autodesk.Social.Services.Files.ServiceContracts.Client.Internals {
     
     [DebuggerStepThrough()]
     [GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
-    [MessageContractAttribute(WrapperName="SynchronousFileUploadResponseMessage", WrapperNamespace="http://autodesk.com/files/2009/01", IsWrapped=true)]
+    [MessageContractAttribute(WrapperName="SynchronousFileUploadResponseMessage", WrapperNamespace="http://services.example/files/2009/01", IsWrapped=true)]
     public class SynchronousFileUploadResponseMessage {
         
-        [MessageHeaderAttribute(Namespace="http://autodesk.com/files/2009/01")]
+        [MessageHeaderAttribute(Namespace="http://services.example/files/2009/01")]
         public string FileId;
         
         public SynchronousFileUploadResponseMessage() {

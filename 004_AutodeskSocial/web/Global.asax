@@ -1,0 +1,1 @@
+<%@ Application Language="C#" Inherits="Autodesk.Social.Files.Services.Global" %>
