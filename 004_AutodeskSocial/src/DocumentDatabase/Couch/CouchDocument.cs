@@ -59,7 +59,10 @@ namespace Autodesk.Social.DocumentDatabase.Couch
         /// </summary>
         public T DeserializeToObject<T>() where T : class, new()
         {
-            var result = CouchConnection.Serializer.ConvertToType<T>(Fields);
+            // Only the fields named as T's properties fill them; the others (attributes) would be
+            // matched to properties regardless of case.
+            var properties = new HashSet<string>(typeof(T).GetProperties().Select(p => p.Name));
+            var result = CouchConnection.Serializer.ConvertToType<T>(Fields.Where(f => properties.Contains(f.Key)).ToDictionary(f => f.Key, f => f.Value));
             var idAndRevision = result as IIdAndRevisionGetterAndSetter;
             if (idAndRevision != null)
             {
