@@ -25,6 +25,11 @@ for port in 5005 5984; do
 done
 
 dotnet build Backend.sln -c Release -nologo -v q || exit 1
+# The Files web service (folder 004) on 127.0.0.1:5044, for its client tests.
+if ! (echo > /dev/tcp/127.0.0.1/5044) 2>/dev/null; then
+  bash 004_AutodeskSocial/start.sh || exit 1
+  started+=($(cat .servers/files/pids))
+fi
 out=tests/bin/Release
 mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe "$out/Tests.dll" -parallel none "$@" | tee .servers/xunit.log
 summary=$(grep -E "Total: [0-9]+" .servers/xunit.log | tail -1)
