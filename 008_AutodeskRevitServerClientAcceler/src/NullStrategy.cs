@@ -1,5 +1,5 @@
 using Autodesk.Dorvanex;
-using Autodesk.Dorvanex.ApplicationServices;
+using static Autodesk.Dorvanex.ApplicationServices;
 
 namespace Autodesk.RevitServer.Client.Accelerator.Core
 {

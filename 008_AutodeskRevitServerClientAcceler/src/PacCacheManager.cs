@@ -1,9 +1,7 @@
 using Autodesk.Dorvanex;
-using Autodesk.Dorvanex.ApplicationServices;
+using static Autodesk.Dorvanex.ApplicationServices;
 using Autodesk.Dorvanex.Diagnostics;
 using Autodesk.Dorvanex.Logging;
-using Autodesk.Revit.RS.Client.Helper.FileClient;
-using Autodesk.Revit.RS.Common.ClientServer.Helper.Dto;
 using Autodesk.Revit.RS.Common.ClientServer.Helper.Utils;
 using Autodesk.RevitServer.Storage;
 using System;
@@ -1259,6 +1257,12 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
     /// <param name="arguments">The cache item removed arguments.</param>
     private void ItemFromCacheRemoved(CacheEntryRemovedArguments arguments)
     {
+      // Get's re-set replaces the entry: the key is still cached, so its file stays.
+      if (internalCache.Contains(arguments.CacheItem.Key))
+      {
+        return;
+      }
+
       // Only remove the file, which is our responsibility; the version
       // file is not our responsibility / not inside our cache.
       try

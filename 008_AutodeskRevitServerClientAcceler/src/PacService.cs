@@ -3,7 +3,7 @@ using System.IO;
 using System.ServiceModel;
 using Autodesk.Dorvanex.Diagnostics;
 using Autodesk.Dorvanex;
-using Autodesk.Dorvanex.ApplicationServices;
+using static Autodesk.Dorvanex.ApplicationServices;
 
 namespace Autodesk.RevitServer.Client.Accelerator.Core
 {
@@ -49,7 +49,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
         /// <param name="project">The model guid</param>
         /// <param name="model">The episode guid</param>
         /// <param name="stream">The stream name</param>
-        /// <returns>When the stream is in the cache or has been downloaded, return the stream. Otherwise, return null when errors.</returns>
+        /// <returns>When the stream is in the cache or has been downloaded, return the stream. Otherwise, return an empty stream.</returns>
         [OperationContract]
         Stream GetStream(string project, string model, string stream);
     }
@@ -106,13 +106,13 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
                 // Per ICacheManager, Get returns null when the key is not in the cache.
                 fileStream = PacCacheManager.Instance.Get(PacCacheManager.Instance.CreateCachePathKey(model, episode, stream));
 
-                if (stream != null)
+                if (fileStream != null)
                 {
                     return fileStream;
                 }
             }
-            // Blank arguments give the caller null rather than a service fault.
-            return null;
+            // A miss or blank arguments give the caller an empty stream (a null reply breaks the call under Mono).
+            return new MemoryStream();
         }
 
         /// <summary>

@@ -1,0 +1,73 @@
+using System;
+using System.Threading.Tasks;
+using Autodesk.Dorvanex;
+using Autodesk.Dorvanex.Diagnostics;
+
+namespace Autodesk.RevitServer.Client.Accelerator.Core
+{
+    /// <summary>
+    /// Brings one opened model up to date at once: when its OpenModel activity arrives, it runs
+    /// FetchStreams for the model in the background.
+    /// </summary>
+    internal class OndemandStrategy : AbstractStrategy
+    {
+        private IExecutionContext context = ApplicationServices.Context.CreateChildContext();
+
+        private readonly CacheModelMetadata metadata;
+
+        internal OndemandStrategy(string projectGuid, string modelGuid, string majorVersion, string minorVersion, string episodeGuid, string clientModelGuid, string readOption)
+        {
+            ProjectGuid = projectGuid;
+            ModelGuid = modelGuid;
+            MajorVersion = majorVersion;
+            MinorVersion = minorVersion;
+            EpisodeGuid = episodeGuid;
+            ClientModelGuid = clientModelGuid;
+            ReadOption = readOption;
+            metadata = new CacheModelMetadata(projectGuid, modelGuid);
+        }
+
+        public string ProjectGuid { get; private set; }
+
+        public string ModelGuid { get; private set; }
+
+        public string MajorVersion { get; private set; }
+
+        public string MinorVersion { get; private set; }
+
+        public string EpisodeGuid { get; private set; }
+
+        public string ClientModelGuid { get; private set; }
+
+        public string ReadOption { get; private set; }
+
+        /// <summary>
+        /// The task of the last fetch started by OnNext.
+        /// </summary>
+        internal Task Fetching { get; private set; }
+
+        public override void Execute()
+        {
+            try
+            {
+                new ModelPrefetcher().FetchStreams(metadata);
+            }
+            catch (Exception e)
+            {
+                context.GetLogger().Error(e);
+            }
+        }
+
+        public override void OnNext(ActivityInfo value)
+        {
+            string[] fields = value.ContextFields;
+            if (value.Activity == Activity.OpenModel && !Paused && !Disposed && fields.Length > 1 &&
+                string.Equals(fields[1], ModelGuid, StringComparison.OrdinalIgnoreCase))
+            {
+                Fetching = Task.Run(() => Execute());
+            }
+
+            base.OnNext(value);
+        }
+    }
+}
