@@ -1,6 +1,6 @@
 using System;
 using System.ServiceModel;
-using Microsoft.Practices.TransientFaultHandling;
+using Microsoft.Practices.EnterpriseLibrary.TransientFaultHandling;
 
 namespace Autodesk.RevitServer.Client.Accelerator.Core
 {
