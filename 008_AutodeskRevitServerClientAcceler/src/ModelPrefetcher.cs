@@ -72,6 +72,8 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 							fetcherThreadContext.GetLogger().Info("Calling GetRevitServerStorageConfiguration");
 							fetcherThreadContext.GetLogger().Info(new Dictionary<string, object>() { { "OperationGuid", token.OperationGUID } });
 						}
+						// The providers' registrations (unity-skyscraper-storage) are loaded once, with the configuration.
+						ProviderFactory.Configure();
 						sRSStorageConfiguration = proxy.Proxy.GetRevitServerStorageConfiguration(token);
 					}
 				}
