@@ -1,5 +1,3 @@
-using System;
-
 namespace Autodesk.RevitServer.Client.Accelerator.Core
 {
     /// <summary>
@@ -12,14 +10,11 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
         {
             Activity = activity;
             Context = context;
-            Time = DateTime.UtcNow;
         }
 
         public Activity Activity { get; private set; }
 
         public string Context { get; private set; }
-
-        public DateTime Time { get; private set; }
 
         /// <summary>
         /// The context's colon-separated fields.

@@ -17,34 +17,11 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 
         internal OndemandStrategy(string projectGuid, string modelGuid, string majorVersion, string minorVersion, string episodeGuid, string clientModelGuid, string readOption)
         {
-            ProjectGuid = projectGuid;
             ModelGuid = modelGuid;
-            MajorVersion = majorVersion;
-            MinorVersion = minorVersion;
-            EpisodeGuid = episodeGuid;
-            ClientModelGuid = clientModelGuid;
-            ReadOption = readOption;
             metadata = new CacheModelMetadata(projectGuid, modelGuid);
         }
 
-        public string ProjectGuid { get; private set; }
-
         public string ModelGuid { get; private set; }
-
-        public string MajorVersion { get; private set; }
-
-        public string MinorVersion { get; private set; }
-
-        public string EpisodeGuid { get; private set; }
-
-        public string ClientModelGuid { get; private set; }
-
-        public string ReadOption { get; private set; }
-
-        /// <summary>
-        /// The task of the last fetch started by OnNext.
-        /// </summary>
-        internal Task Fetching { get; private set; }
 
         public override void Execute()
         {
@@ -64,7 +41,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
             if (value.Activity == Activity.OpenModel && !Paused && !Disposed && fields.Length > 1 &&
                 string.Equals(fields[1], ModelGuid, StringComparison.OrdinalIgnoreCase))
             {
-                Fetching = Task.Run(() => Execute());
+                Task.Run(() => Execute());
             }
 
             base.OnNext(value);

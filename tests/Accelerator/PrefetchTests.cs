@@ -19,17 +19,7 @@ namespace Tests.Accelerator
     {
         private readonly string server = Path.Combine(Path.GetTempPath(), "acc-srv-" + Guid.NewGuid().ToString("N"));
         private readonly string model = Guid.NewGuid().ToString();
-        private readonly ServiceHost host;
-        private readonly string node;
-
-        public PrefetchTests()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            node = "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            host = ModelServer.ModelServer.Start(new ModelServer.ModelServer(server), node);
-        }
+        private ServiceHost host;
 
         private string AddVersion(int number, string file, string text)
         {
@@ -39,8 +29,15 @@ namespace Tests.Accelerator
             return episode;
         }
 
-        private AcceleratorProcess Start(out IPacService pac, string user = "user1", string pollSec = "60")
+        /// <summary>Starts the model server (file URIs, or S3 URLs presigned by test.sh's S3 server) and the program.</summary>
+        private AcceleratorProcess Start(out IPacService pac, string user = "user1", string pollSec = "60", bool s3 = false)
         {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var node = "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            host = ModelServer.ModelServer.Start(s3 ? new ModelServer.ModelServer(server, "http://127.0.0.1:5005", "accelerator-models")
+                                                    : new ModelServer.ModelServer(server), node);
             var acc = new AcceleratorProcess(new Dictionary<string, string> { { "TargetNode", node }, { "LoginUserId", user }, { "PollFrequencySec", pollSec } });
             pac = acc.StartAndConnect();
             return acc;
@@ -101,6 +98,18 @@ namespace Tests.Accelerator
         }
 
         [Fact]
+        public void VersionsAreFetchedThroughS3()
+        {
+            var e1 = AddVersion(1, "a.dat", "one");
+            using (var acc = Start(out var pac, s3: true))
+            {
+                Open(pac);
+                Assert.True(Until(() => Recorded(acc, model).Length == 1));
+                Assert.Equal("one", AcceleratorProcess.Read(pac.GetStream(model, e1, e1 + "/a.dat")));
+            }
+        }
+
+        [Fact]
         public void ADeletedModelIsCleanedUp()
         {
             AddVersion(1, "a.dat", "one");
@@ -145,7 +154,7 @@ namespace Tests.Accelerator
 
         public void Dispose()
         {
-            host.Close();
+            host?.Close();
             try { Directory.Delete(server, true); } catch (Exception) { }
         }
     }
