@@ -9,10 +9,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Autodesk.Dorvanex;
 using Autodesk.Dorvanex.Diagnostics;
-using Autodesk.Dorvanex.Http;
 using Autodesk.Dorvanex.Logging;
 using Autodesk.RevitServer.Storage;
-using Autodesk.Revit.RS.Common.Client.Helper;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.Model;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.ModelAccess;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.SessionToken;
@@ -74,6 +72,8 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 							fetcherThreadContext.GetLogger().Info("Calling GetRevitServerStorageConfiguration");
 							fetcherThreadContext.GetLogger().Info(new Dictionary<string, object>() { { "OperationGuid", token.OperationGUID } });
 						}
+						// The providers' registrations (unity-skyscraper-storage) are loaded once, with the configuration.
+						ProviderFactory.Configure();
 						sRSStorageConfiguration = proxy.Proxy.GetRevitServerStorageConfiguration(token);
 					}
 				}
