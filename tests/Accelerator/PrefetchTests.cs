@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
+using System.Threading.Tasks;
 using Autodesk.RevitServer.Client.Accelerator.Core;
 using Xunit;
 
@@ -20,6 +22,7 @@ namespace Tests.Accelerator
         private readonly string server = Path.Combine(Path.GetTempPath(), "acc-srv-" + Guid.NewGuid().ToString("N"));
         private readonly string model = Guid.NewGuid().ToString();
         private ServiceHost host;
+        private HttpListener front;
 
         private string AddVersion(int number, string file, string text)
         {
@@ -30,17 +33,73 @@ namespace Tests.Accelerator
         }
 
         /// <summary>Starts the model server (file URIs, or S3 URLs presigned by test.sh's S3 server) and the program.</summary>
-        private AcceleratorProcess Start(out IPacService pac, string user = "user1", string pollSec = "60", bool s3 = false)
+        private AcceleratorProcess Start(out IPacService pac, string user = "user1", string pollSec = "60", string s3 = null)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var node = "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            host = ModelServer.ModelServer.Start(s3 ? new ModelServer.ModelServer(server, "http://127.0.0.1:5005", "accelerator-models")
-                                                    : new ModelServer.ModelServer(server), node);
+            var node = "127.0.0.1:" + FreePort();
+            host = ModelServer.ModelServer.Start(s3 != null ? new ModelServer.ModelServer(server, s3, "accelerator-models")
+                                                            : new ModelServer.ModelServer(server), node);
             var acc = new AcceleratorProcess(new Dictionary<string, string> { { "TargetNode", node }, { "LoginUserId", user }, { "PollFrequencySec", pollSec } });
             pac = acc.StartAndConnect();
             return acc;
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// An S3 front on 127.0.0.1 for the model server: it answers 403 to a key's first GET and to every GET of a
+        /// key ending in "bad.dat" (each such key goes into <paramref name="forbidden"/>), and forwards the rest to
+        /// test.sh's S3 server.
+        /// </summary>
+        private string StartS3Front(List<string> forbidden)
+        {
+            var url = "http://127.0.0.1:" + FreePort() + "/";
+            front = new HttpListener();
+            front.Prefixes.Add(url);
+            front.Start();
+            Task.Run(async () =>
+            {
+                using (var s3 = new HttpClient())
+                {
+                    while (front.IsListening)
+                    {
+                        var context = await front.GetContextAsync();
+                        var request = context.Request;
+                        if (request.HttpMethod == "GET" && (request.Url.AbsolutePath.EndsWith("bad.dat") || !forbidden.Contains(request.Url.AbsolutePath)))
+                        {
+                            forbidden.Add(request.Url.AbsolutePath);
+                            context.Response.StatusCode = 403;
+                            context.Response.Close();
+                            continue;
+                        }
+                        var forward = new HttpRequestMessage(new HttpMethod(request.HttpMethod), "http://127.0.0.1:5005" + request.RawUrl);
+                        var body = new MemoryStream();
+                        request.InputStream.CopyTo(body);
+                        forward.Content = request.HasEntityBody ? new ByteArrayContent(body.ToArray()) : null;
+                        foreach (var name in request.Headers.AllKeys.Where(n => !WebHeaderCollection.IsRestricted(n)))
+                        {
+                            if (!forward.Headers.TryAddWithoutValidation(name, request.Headers[name]))
+                                forward.Content?.Headers.TryAddWithoutValidation(name, request.Headers[name]);
+                        }
+                        using (var answer = await s3.SendAsync(forward))
+                        {
+                            context.Response.StatusCode = (int)answer.StatusCode;
+                            foreach (var header in answer.Headers.Concat(answer.Content.Headers).Where(h => !WebHeaderCollection.IsRestricted(h.Key, true)))
+                                context.Response.Headers[header.Key] = string.Join(",", header.Value);
+                            var bytes = await answer.Content.ReadAsByteArrayAsync();
+                            context.Response.ContentLength64 = answer.Content.Headers.ContentLength ?? bytes.Length;
+                            context.Response.Close(bytes, false);
+                        }
+                    }
+                }
+            });
+            return url;
         }
 
         private void Open(IPacService pac)
@@ -101,11 +160,29 @@ namespace Tests.Accelerator
         public void VersionsAreFetchedThroughS3()
         {
             var e1 = AddVersion(1, "a.dat", "one");
-            using (var acc = Start(out var pac, s3: true))
+            using (var acc = Start(out var pac, s3: "http://127.0.0.1:5005"))
             {
                 Open(pac);
                 Assert.True(Until(() => Recorded(acc, model).Length == 1));
                 Assert.Equal("one", AcceleratorProcess.Read(pac.GetStream(model, e1, e1 + "/a.dat")));
+            }
+        }
+
+        [Fact]
+        public void ADownloadAnswered403IsRetriedOnceAndAVersionWithAFailingFileIsNotRecorded()
+        {
+            var e1 = AddVersion(1, "a.dat", "one");
+            var e2 = AddVersion(2, "a.dat", "two");
+            File.WriteAllText(Path.Combine(server, model, "2_" + e2, "bad.dat"), "never served");
+            var forbidden = new List<string>();
+            using (var acc = Start(out var pac, s3: StartS3Front(forbidden)))
+            {
+                Open(pac);
+                Assert.True(acc.LogHas("Failed to read data for", 60));
+                Assert.Equal("one", AcceleratorProcess.Read(pac.GetStream(model, e1, e1 + "/a.dat")));
+                Assert.Contains(e1, Assert.Single(Recorded(acc, model)));
+                Assert.Single(forbidden, k => k.EndsWith(e1 + "/a.dat"));
+                Assert.Equal(2, forbidden.Count(k => k.EndsWith("bad.dat")));
             }
         }
 
@@ -155,6 +232,7 @@ namespace Tests.Accelerator
         public void Dispose()
         {
             host?.Close();
+            front?.Close();
             try { Directory.Delete(server, true); } catch (Exception) { }
         }
     }
