@@ -6,7 +6,8 @@ set -u
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 mkdir -p .servers
-# The servers are shared by every checkout on this machine and left running; .ci/run stops them.
+# The servers are shared by every checkout on this machine and left running; the pids of those started here go to
+# .servers/moto.pid and .servers/pouchdb.pid, by which .ci/run stops them.
 exec 9> /tmp/backend-test-servers.lock
 flock 9
 if [ ! -d .servers/pydeps/flask_cors ]; then
@@ -14,10 +15,11 @@ if [ ! -d .servers/pydeps/flask_cors ]; then
 fi
 if ! (echo > /dev/tcp/127.0.0.1/5005) 2>/dev/null; then
   PYTHONPATH=.servers/pydeps setsid moto_server -H 127.0.0.1 -p 5005 > .servers/moto.log 2>&1 < /dev/null &
+  echo $! > .servers/moto.pid
 fi
 if ! (echo > /dev/tcp/127.0.0.1/5984) 2>/dev/null; then
   [ -x node_modules/.bin/pouchdb-server ] || npm install --no-audit --no-fund > .servers/npm.log 2>&1
-  (cd .servers && setsid ../node_modules/.bin/pouchdb-server --in-memory -o 127.0.0.1 -p 5984 > pouchdb.log 2>&1 < /dev/null &)
+  (cd .servers && { setsid ../node_modules/.bin/pouchdb-server --in-memory -o 127.0.0.1 -p 5984 > pouchdb.log 2>&1 < /dev/null & echo $! > pouchdb.pid; })
 fi
 for port in 5005 5984; do
   for i in $(seq 1 60); do (echo > /dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 1; done

@@ -322,7 +322,7 @@ namespace Autodesk.Dorvanex
             foreach(var pair in pairs)
             {
                 // By definition, these pairs must not be null or empty
-                var nameValue = pair.Split('=');
+                var nameValue = pair.Split(new char[] { '=' }, 2);
                 // Values are collected per name, so "a=1&a=2&a=1" yields a with the set {1, 2}.
                 dict.Add(nameValue[0], nameValue.Length > 1 ? nameValue[1] : string.Empty);
             }

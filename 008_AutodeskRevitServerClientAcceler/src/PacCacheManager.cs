@@ -1217,6 +1217,8 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
           {
             Minutes = 1;
           }
+
+          context.GetAnalyticsLogger().Info(new Dictionary<string, object>() { { "CacheHit", cacheHit }, { "CacheMiss", cacheMiss }, { "CacheHitRate", cacheHit / Minutes }, { "CacheMissRate", cacheMiss / Minutes } });
         }
         catch (Exception ex)
         {

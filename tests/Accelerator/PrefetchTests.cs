@@ -148,9 +148,18 @@ namespace Tests.Accelerator
                 Assert.True(Until(() => Recorded(acc, model).Length == 1));
                 var first = Path.Combine(acc.Root, model, e1, "a.dat");
                 var written = File.GetLastWriteTimeUtc(first);
+                Assert.Equal("one", AcceleratorProcess.Read(pac.GetStream(model, e1, e1 + "/a.dat")));
+                Assert.Equal("", AcceleratorProcess.Read(pac.GetStream(model, e1, "missing")));
                 var e2 = AddVersion(2, "b.dat", "two");
 
                 Assert.True(Until(() => Recorded(acc, model).Length == 2, 90));
+                // The first trim tick (60 s after the start) writes the window's cache statistics.
+                var analytics = Path.Combine(acc.Root, "Logs", "pacAnalytics.log");
+                Assert.True(Until(() => File.Exists(analytics) && AcceleratorProcess.ReadShared(analytics).Contains("CacheHit")));
+                var stats = Newtonsoft.Json.Linq.JObject.Parse(AcceleratorProcess.ReadShared(analytics).Trim('\uFEFF', '\n'));
+                Assert.Equal(1.0, (double)stats["CacheHit"]);
+                Assert.Equal(1.0, (double)stats["CacheMiss"]);
+                Assert.InRange((double)stats["CacheHitRate"], 0.9, 1.0);
                 Assert.Equal("two", AcceleratorProcess.Read(pac.GetStream(model, e2, e2 + "/b.dat")));
                 Assert.Equal(written, File.GetLastWriteTimeUtc(first));
             }

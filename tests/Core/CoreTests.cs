@@ -226,8 +226,9 @@ namespace Tests.Core
         [Fact]
         public void UriStringBuilderBuildsAndParsesPathsAndQueries()
         {
-            var query = UriStringBuilder.ParseQuery("http://h/x?flag&b=3&b=4&b=3");
+            var query = UriStringBuilder.ParseQuery("http://h/x?flag&b=3&b=4&b=3&sig=YWJjZA==");
             Assert.Equal(new[] { "" }, query["flag"]);
+            Assert.Equal(new[] { "YWJjZA==" }, query["sig"]);
             Assert.Equal(new[] { "3", "4" }, query["b"]);
 
             var builder = new UriStringBuilder("http://host:81/a/b?x=1");
