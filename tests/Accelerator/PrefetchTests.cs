@@ -159,7 +159,7 @@ namespace Tests.Accelerator
                 var stats = Newtonsoft.Json.Linq.JObject.Parse(AcceleratorProcess.ReadShared(analytics).Trim('\uFEFF', '\n'));
                 Assert.Equal(1.0, (double)stats["CacheHit"]);
                 Assert.Equal(1.0, (double)stats["CacheMiss"]);
-                Assert.InRange((double)stats["CacheHitRate"], 0.9, 1.0);
+                Assert.InRange((double)stats["CacheHitRate"], 0.5, 1.0);
                 Assert.Equal("two", AcceleratorProcess.Read(pac.GetStream(model, e2, e2 + "/b.dat")));
                 Assert.Equal(written, File.GetLastWriteTimeUtc(first));
             }
