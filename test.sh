@@ -14,12 +14,12 @@ if [ ! -d .servers/pydeps/flask_cors ]; then
   mkdir -p .servers/pydeps && cp -r /usr/lib/python3/dist-packages/flask_cors .servers/pydeps/
 fi
 if ! (echo > /dev/tcp/127.0.0.1/5005) 2>/dev/null; then
-  PYTHONPATH=.servers/pydeps setsid moto_server -H 127.0.0.1 -p 5005 > .servers/moto.log 2>&1 < /dev/null &
+  PYTHONPATH=.servers/pydeps setsid moto_server -H 127.0.0.1 -p 5005 > .servers/moto.log 2>&1 < /dev/null 9>&- &
   echo $! > .servers/moto.pid
 fi
 if ! (echo > /dev/tcp/127.0.0.1/5984) 2>/dev/null; then
   [ -x node_modules/.bin/pouchdb-server ] || npm install --no-audit --no-fund > .servers/npm.log 2>&1
-  (cd .servers && { setsid ../node_modules/.bin/pouchdb-server --in-memory -o 127.0.0.1 -p 5984 > pouchdb.log 2>&1 < /dev/null & echo $! > pouchdb.pid; })
+  (cd .servers && { setsid ../node_modules/.bin/pouchdb-server --in-memory -o 127.0.0.1 -p 5984 > pouchdb.log 2>&1 < /dev/null 9>&- & echo $! > pouchdb.pid; })
 fi
 for port in 5005 5984; do
   for i in $(seq 1 60); do (echo > /dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 1; done

@@ -29,13 +29,15 @@ namespace Autodesk.Dorvanex
                     {
                         if (_instance == null)
                         {
-                            _instance = new ApplicationServices();
+                            // Published only when fully set up, so other threads never see a half-built
+                            // instance, and a failed setup is tried again on the next call.
+                            var instance = new ApplicationServices();
 
                             // setup dependency injection
                             var container = new UnityContainer();
                             // Configuration is loaded first, so a mapping for IExecutionContext in
                             // the unity section takes precedence over the default below.
-                            _instance.ConfigureUnity(container);
+                            instance.ConfigureUnity(container);
                             if (!container.IsRegistered<IExecutionContext>())
                             {
                                 // One context per container; child containers resolve their own.
@@ -43,7 +45,8 @@ namespace Autodesk.Dorvanex
                             }
 
                             // get our root execution context
-                            _instance.RootContext = container.Resolve<IExecutionContext>();
+                            instance.RootContext = container.Resolve<IExecutionContext>();
+                            _instance = instance;
                         }
                     }
                 }

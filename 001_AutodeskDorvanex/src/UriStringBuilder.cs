@@ -75,6 +75,10 @@ namespace Autodesk.Dorvanex
             _builder.Scheme = builder.Scheme;
             _builder.Host = builder.Host;
             _builder.Port = builder.Port;
+            _builder.UserName = builder.UserName;
+            _builder.Password = builder.Password;
+            // The '#' is dropped because some UriBuilder versions add it again on set.
+            _builder.Fragment = builder.Fragment.TrimStart('#');
             // UriBuilder gives "/" for an empty path, which parses to no components.
             Path = builder.Path;
             Query = builder.Query;

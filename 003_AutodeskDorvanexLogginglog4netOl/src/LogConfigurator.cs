@@ -77,12 +77,13 @@ namespace Autodesk.Dorvanex.Logging.log4net.Old
                 // A short timeout bounds the delay Configure adds on machines where this address
                 // does not answer.
                 request.Timeout = 1000;
-                // Neither the response nor the reader is disposed on this path.
-                var response = request.GetResponse();
-                var stream = new StreamReader(response.GetResponseStream());
-                // The response body replaces the DNS name as it is, with no trimming, so an empty
-                // body gives an empty host name.
-                hostname = stream.ReadToEnd();
+                using (var response = request.GetResponse())
+                using (var stream = new StreamReader(response.GetResponseStream()))
+                {
+                    // The response body replaces the DNS name as it is, with no trimming, so an empty
+                    // body gives an empty host name.
+                    hostname = stream.ReadToEnd();
+                }
             }
             catch (Exception)
             {

@@ -142,6 +142,8 @@ namespace Autodesk.RevitServer.Storage
                 var results = await retry.ExecuteAsync(async () =>
                 {
                     var clientResponse = await clientRequest().ConfigureAwait(false);
+                    // The failing response of the previous attempt is released.
+                    response?.Dispose();
                     // Kept outside the lambda so the last response survives when every attempt
                     // fails and the catch below swallows the error.
                     response = clientResponse;

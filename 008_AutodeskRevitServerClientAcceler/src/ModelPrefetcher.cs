@@ -140,7 +140,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 			cacheMetadata.LogCacheLocations("FetchStreams");
 
 			ModelIdentity modelIdentity = new ModelIdentity(new GUIDValue(System.Guid.Parse(cacheMetadata.ModelGuid)));
-			var centralCache = cacheMetadata.ProjectLocation;
+			var centralCache = System.IO.Path.Combine(cacheMetadata.ProjectLocation, "PacCache");
 
 			var modelCacheManager = PACHelper.GetCacheModelManager(centralCache, modelIdentity.IdentityGUID.GUID, cacheMetadata.CacheLocations);
 			// A cache with no recorded version is treated as new, so every location is dropped

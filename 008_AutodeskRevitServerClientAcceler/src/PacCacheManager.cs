@@ -570,8 +570,8 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 
           try
           {
-            // A failed Move is only logged. Execution continues, and the key is returned whether
-            // or not the file reached its final name.
+            // A failed Move is only logged. Execution continues; the key is returned only if a
+            // file is at its final name.
             File.Move(tempFilePath, cachePathKey);
           }
           catch (Exception exception)
@@ -590,6 +590,11 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
           {
             context.GetLogger().Warn(fileDeleteException);
           }
+        }
+
+        if (!File.Exists(cachePathKey))
+        {
+          return null;
         }
 
         // Leave the item in the cache map for later hit/miss counts
@@ -621,6 +626,8 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
         return null;
       }
 
+      // Set once the file at the key is being written, which is when the catch has a partial file.
+      bool writing = false;
       try
       {
         DirectoryInfo tempDirInfo = new DirectoryInfo(cachePathKey);
@@ -635,6 +642,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
         {
           // FileMode.Create replaces any file already at the key and writes in place without a
           // temp file, so the catch below removes partial output.
+          writing = true;
           using (FileStream cacheFile = new FileStream(cachePathKey, FileMode.Create, FileAccess.Write))
           {
             sourceStream.CopyTo(cacheFile);
@@ -670,10 +678,10 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 
         // Something went wrong with the file copy. We won't add it, 
         // so go ahead and try to clean up the half-written file.
-        if (File.Exists(cachePathKey))
+        if (writing && File.Exists(cachePathKey))
         {
-          // This runs for any failure, including a missing source file, so a file that already
-          // existed at the key is deleted as well.
+          // A failure before writing began, such as a missing source file, leaves a file that
+          // already existed at the key in place.
           try
           {
             File.Delete(cachePathKey);
@@ -882,8 +890,8 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
     public string CreateCachePathKey(string model, string episode, string resource)
     {
       // Keys are full file paths under RootCachePath, so the map key and the file on disk are the
-      // same string.
-      return System.IO.Path.Combine(RootCachePath, model, resource);
+      // same string. A leading slash of a server-relative resource would make it rooted.
+      return System.IO.Path.Combine(RootCachePath, model, resource.TrimStart('/', '\\'));
     }
     #endregion ICacheManager Public Methods
 

@@ -111,6 +111,7 @@ namespace Tests.Accelerator
                 {
                     Assert.Equal("first", AcceleratorProcess.Read(pac.GetStream("m1", "e1", "a")));
                     Assert.Equal("second", AcceleratorProcess.Read(pac.GetStream("m1", "e1", "b")));
+                    Assert.Equal("first", AcceleratorProcess.Read(pac.GetStream("m1", "e1", "/a")));
                 }
                 Assert.Equal("", AcceleratorProcess.Read(pac.GetStream("m1", "e1", "missing")));
                 Assert.Equal("", AcceleratorProcess.Read(pac.GetStream("m1", "", "a")));

@@ -47,6 +47,7 @@ namespace Tests.Core
         public class Details { public string Text => "{x} {0}"; }
         public DetailedException() : base("inner") { }
         public Details Detail => new Details();
+        public DetailedException Self => this;
     }
 
     public class CoreTests
@@ -147,10 +148,11 @@ namespace Tests.Core
             item.SetProperty("filled", null, true);
             item.SetProperty("filled", "later", false);
             item.Error(new InvalidOperationException("outer", new ArgumentException("inner")));
-            using (new LogTimer(item, "took")) { }
+            using (new LogTimer(item, "took")) { System.Threading.Thread.Sleep(50); }
 
             Assert.Equal("ok", item.GetProperty<string>(BaseFacet.Status));
             Assert.Equal("later", item.GetProperty<string>("filled"));
+            Assert.InRange(item.GetProperty<long>("took"), 40, 10000);
             Assert.Contains("inner", item.GetProperty<string>(ErrorFacet.Description));
             Assert.DoesNotContain("outer", item.GetProperty<string>(ErrorFacet.Description));
             Assert.True(item.ContainsFields(new[] { "took", ErrorFacet.Traceback, BaseFacet.StartTime }));

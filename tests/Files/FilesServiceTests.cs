@@ -92,6 +92,7 @@ namespace Tests.Files
             Chunk(id, new byte[] { 1, 2 });
             Upload.AbortUpload(id);
             AssertNotFound(id);
+            Assert.False(File.Exists(Path.Combine("/tmp/files-service/temp", id)));
         }
 
         [Fact]

@@ -55,6 +55,13 @@ namespace Tests.Storage
         }
 
         [Fact]
+        public async Task GetStreamByUriOfAMissingKeyReportsNotFound()
+        {
+            var missing = await Assert.ThrowsAsync<HttpRequestStatusException>(() => Storage.GetStreamAsync(new GetDataRequest { Uri = UriOf(ModelKey("missing")) }));
+            Assert.Equal(HttpStatusCode.NotFound, missing.StatusCode);
+        }
+
+        [Fact]
         public async Task DeleteModelDataReportsTheStoresError()
         {
             var delete = new DeleteModelDataRequest { ProjectId = ProjectId, ModelId = ModelId, Key = "gone" };
@@ -105,7 +112,7 @@ namespace Tests.Storage
                     }
                 });
                 var failed = await Assert.ThrowsAsync<HttpRequestStatusException>(() => storage.GetStreamAsync(request));
-                Assert.Equal(HttpStatusCode.BadGateway, failed.StatusCode);
+                Assert.Equal(HttpStatusCode.InternalServerError, failed.StatusCode);
             }
             Assert.Equal(3, hits);
         }

@@ -42,22 +42,26 @@ namespace Autodesk.Dorvanex.Diagnostics
             // without touching the colour.
             if (useColor && COLORS.TryGetValue(logLevel, out consoleColor))
             {
-                // write log entry to console
-                var oldColor = Console.ForegroundColor;
-                try
+                // One colour change at a time, so a thread never saves or restores another's colour.
+                lock (COLORS)
                 {
-                    Console.ForegroundColor = consoleColor;
-                    // A null message prints an empty line.
-                    Console.Out.WriteLine(message);
-                    if (e != null)
+                    // write log entry to console
+                    var oldColor = Console.ForegroundColor;
+                    try
                     {
-                        // The exception report follows the message in the same colour.
-                        Console.Out.WriteLine(ExceptionRenderer.DescribeException(e));
+                        Console.ForegroundColor = consoleColor;
+                        // A null message prints an empty line.
+                        Console.Out.WriteLine(message);
+                        if (e != null)
+                        {
+                            // The exception report follows the message in the same colour.
+                            Console.Out.WriteLine(ExceptionRenderer.DescribeException(e));
+                        }
                     }
-                }
-                finally
-                {
-                    Console.ForegroundColor = oldColor;
+                    finally
+                    {
+                        Console.ForegroundColor = oldColor;
+                    }
                 }
             }
             else

@@ -39,7 +39,7 @@ namespace Autodesk.Dorvanex.Diagnostics
             builder.Append(Environment.NewLine);
 
             // get exception properties
-            DescribeProperties(builder, level, e);
+            DescribeProperties(builder, level, e, Enumerable.Empty<object>());
 
             // An aggregate with exactly one inner falls to the branch below, since its
             // InnerException is that same first inner.
@@ -58,9 +58,11 @@ namespace Autodesk.Dorvanex.Diagnostics
             }
         }
 
-        private static void DescribeProperties(StringBuilder builder, int level, object obj)
+        private static void DescribeProperties(StringBuilder builder, int level, object obj, IEnumerable<object> ancestors)
         {
             var type = obj.GetType();
+            // The objects being described on the way down to this one, which ends a cycle.
+            var path = ancestors.Concat(new[] { obj });
             var sb = new StringBuilder();
 
             for (var i = 0; i < level; ++i)
@@ -118,10 +120,11 @@ namespace Autodesk.Dorvanex.Diagnostics
                         if (mi != null)
                         {
                             var v = mi.Invoke(obj, null);
-                            // A null value prints nothing but still counts as success.
-                            if (v != null)
+                            // A null value, or one already being described further up (a cycle),
+                            // prints nothing but still counts as success.
+                            if (v != null && !path.Any(a => ReferenceEquals(a, v)))
                             {
-                                DescribeProperties(sbTmp, level + 1, v);
+                                DescribeProperties(sbTmp, level + 1, v, path);
                                 builder.AppendFormat("{0}{1}: " + Environment.NewLine, sb, pi.Name).Append(sbTmp);
                             }
                             exceptionOccurred = false;

@@ -53,6 +53,8 @@ namespace Autodesk.Dorvanex.Diagnostics
             this._key = key;
             this._metrics = metrics;
             this._metricName = metricName;
+            // The timer runs from its creation, so a using block around work needs no Start call.
+            this._sw.Start();
         }
         #endregion
 

@@ -13,7 +13,7 @@ namespace Autodesk.RevitServer.Storage.Configuration
         /// <value>
         /// The model data format.
         /// </value>
-        [ConfigurationProperty("modelDataFormat", IsRequired = false)]
+        [ConfigurationProperty("modelDataFormat", IsRequired = false, DefaultValue = "projects/{0}/models/{1}/data/{2}")]
         public string ModelDataFormat => (string)this["modelDataFormat"];
 
 
@@ -23,7 +23,7 @@ namespace Autodesk.RevitServer.Storage.Configuration
         /// <value>
         /// The path format.
         /// </value>
-        [ConfigurationProperty("pathFormat", IsRequired = false)]
+        [ConfigurationProperty("pathFormat", IsRequired = false, DefaultValue = "projects/{0}/models/{1}")]
         public string PathFormat => (string)this["pathFormat"];
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace Autodesk.RevitServer.Storage.Configuration
         /// <value>
         /// The publish model data format.
         /// </value>
-        [ConfigurationProperty("publishModelDataFormat", IsRequired = false)]
+        [ConfigurationProperty("publishModelDataFormat", IsRequired = false, DefaultValue = "models/{0}/{1}")]
         public string PublishModelDataFormat => (string)this["publishModelDataFormat"];
     }
 }

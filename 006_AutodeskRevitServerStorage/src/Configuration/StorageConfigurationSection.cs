@@ -24,8 +24,7 @@ namespace Autodesk.RevitServer.Storage.Configuration
         public DefaultProviderElement DefaultProvider => (DefaultProviderElement)this["defaultProvider"];
 
         /// <summary>
-        /// The keyPath element supplies the format strings. An unset pathFormat is null, and
-        /// string.Format throws on a null format.
+        /// The keyPath element supplies the format strings; an unset one keeps its default.
         /// </summary>
         [SuppressMessage(
                          "Microsoft.Performance",

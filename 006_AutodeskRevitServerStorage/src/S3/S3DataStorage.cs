@@ -180,7 +180,7 @@ namespace Autodesk.RevitServer.Storage.S3
             int retriedTimes = 3;
             // The whole download is attempted at most three times. A WebException, either alone or
             // inside an AggregateException, is logged and swallowed, so the next attempt can
-            // start. If all three attempts fail this way, the method returns without throwing.
+            // start. The third attempt's failure is thrown to the caller.
             while(retriedTimes-- > 0)
             {
                 try
@@ -291,7 +291,7 @@ namespace Autodesk.RevitServer.Storage.S3
                     // Setting the counter to zero ends the while loop after a successful attempt.
                     retriedTimes = 0;
                 }
-                catch (AggregateException ae)
+                catch (AggregateException ae) when (retriedTimes > 0)
                 {
                     // Handle rethrows any exception that is not a WebException, and that ends the
                     // retries at once.
@@ -302,7 +302,7 @@ namespace Autodesk.RevitServer.Storage.S3
                         return handled;
                     });
                 }
-                catch (WebException)
+                catch (WebException) when (retriedTimes > 0)
                 {
                 }
             }
@@ -333,6 +333,8 @@ namespace Autodesk.RevitServer.Storage.S3
                 // two attempts produce the same wrong hash, the file is taken to be wrong on the
                 // server, not damaged in transit, and retrying stops.
                 string lastHash = null;
+                // The previous attempt's response, released when a new attempt starts.
+                HttpResponseMessage lastResponse = null;
                 // The outer policy retries a whole attempt: the request, the download and the
                 // check. It uses the error detection strategy of RetryPolicy.DefaultExponential.
                 // The thrown AmazonS3Exceptions are meant to trigger another attempt, but that
@@ -340,7 +342,9 @@ namespace Autodesk.RevitServer.Storage.S3
                 response =  await retryPolicy.ExecuteAsync<HttpResponseMessage>(async () =>
                 {
                     _logger.LogDebug($"GetFileAsync (HTTP): Correlation Id = {correlationId}, Starting download from Uri {request.Uri} to File {filePath}");
+                    lastResponse?.Dispose();
                     HttpResponseMessage responseInternal = await _client.GetWithRetryAsync(retryOptions, request.Uri, HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
+                    lastResponse = responseInternal;
 
                     cfId = ExtractCFID(responseInternal);
                     _logger.LogDebug($"GetFileAsync (HTTP): Correlation Id = {correlationId}, Uri = {request.Uri}, Status code on HEADER retrieval = {responseInternal.StatusCode} (Success = 200-299), CFID = {ExtractCFID(responseInternal)}");
@@ -497,11 +501,12 @@ namespace Autodesk.RevitServer.Storage.S3
 
             Guid correlationId = Guid.NewGuid();
             _logger.LogDebug($"GetStreamAsync (AWSSDK) CorrelationId = {correlationId}: Uri = {request.Uri}");
+            HttpResponseMessage response = null;
             try
             {
                 _logger.LogDebug($"GetStreamAsync (AWSSDK) CorrelationId = {correlationId}: Attempting to get headers");
                 RetryOptions retryOptions = _s3ClientFactory.GetDefaultExponentialRetryOptions();
-                HttpResponseMessage response = await _client.GetWithRetryAsync(retryOptions, request.Uri, HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
+                response = await _client.GetWithRetryAsync(retryOptions, request.Uri, HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
 
                 _logger.LogDebug($"GetStreamAsync (AWSSDK) CorrelationId = {correlationId}: Header-get status code = {response.StatusCode}");
                 cancellationToken.ThrowIfCancellationRequested();
@@ -516,6 +521,11 @@ namespace Autodesk.RevitServer.Storage.S3
             {
                 string message = $"GetStreamASync (AWSSDK) CorrelationId = {correlationId}, hash does not agree on download after many retries.  Please investigate possible network error";
                 _logger.LogError(ex, message);
+                // A response that came back is a status failure, converted like the other downloads.
+                if (response != null)
+                {
+                    throw Exceptions.HttpRequestStatus(response.StatusCode);
+                }
                 throw new HttpRequestStatusException(HttpStatusCode.BadGateway, "hash does not agree on download after many retries.  Please investigate possible network error");
             }
         }

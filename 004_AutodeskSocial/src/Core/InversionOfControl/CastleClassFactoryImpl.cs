@@ -11,12 +11,12 @@ using System.Globalization;
 namespace Autodesk.Social.Core.InversionOfControl
 {
     /// <summary>
-    /// Builds the Windsor container lazily from the registered XML files. Adding a new file drops
+    /// Builds the Windsor container lazily from the registered XML files. Adding a new file disposes
     /// the current container, so the next resolve rebuilds it from all files.
     /// </summary>
     internal class CastleClassFactoryImpl : CastleClassFactory, IDisposable
     {
-        private IWindsorContainer _container;
+        private volatile IWindsorContainer _container;
 
         private List<string> _configFiles = new List<string>();
 
@@ -35,6 +35,7 @@ namespace Autodesk.Social.Core.InversionOfControl
                     _configFiles.Add(configFile);
                     if (_container != null)
                     {
+                        _container.Dispose();
                         _container = null;
                     }
                 }
@@ -120,36 +121,42 @@ namespace Autodesk.Social.Core.InversionOfControl
 
 
         /// <summary>
-        /// Built under the config-file lock on first use after a reset, with the files processed in
-        /// the order they were added. Failure is written to standard error and rethrown as
-        /// InversionOfControlException.
+        /// Built once under the config-file lock on first use after a reset, with the files processed
+        /// in the order they were added, and published only when built. Failure is written to
+        /// standard error and rethrown as InversionOfControlException.
         /// </summary>
         private IWindsorContainer _Container
         {
             get
             {
-                if (_container == null)
+                var container = _container;
+                if (container == null)
                 {
                     lock (_configFiles)
                     {
-                        try
+                        container = _container;
+                        if (container == null)
                         {
-                            List<IConfigurationInterpreter> interpreters = new List<IConfigurationInterpreter>();
-                            foreach (string configFile in _configFiles)
+                            try
                             {
-                                interpreters.Add(new XmlInterpreter(configFile));
+                                List<IConfigurationInterpreter> interpreters = new List<IConfigurationInterpreter>();
+                                foreach (string configFile in _configFiles)
+                                {
+                                    interpreters.Add(new XmlInterpreter(configFile));
+                                }
+                                var wrapper = new WindsorContainerWrapper();
+                                wrapper.AddInterpreters(interpreters);
+                                _container = container = wrapper;
                             }
-                            _container = new WindsorContainerWrapper();
-                            (_container as WindsorContainerWrapper).AddInterpreters(interpreters);
-                        }
-                        catch (Exception exc)
-                        {
-                            Console.Error.WriteLine("Could not initialize WindsorContainer: " + exc);
-                            throw new InversionOfControlException("Could not initialize WindsorContainer", exc);
+                            catch (Exception exc)
+                            {
+                                Console.Error.WriteLine("Could not initialize WindsorContainer: " + exc);
+                                throw new InversionOfControlException("Could not initialize WindsorContainer", exc);
+                            }
                         }
                     }
                 }
-                return _container;
+                return container;
             }
         }
     }

@@ -86,8 +86,8 @@ namespace Autodesk.Social.Files.Services
 
         /// <summary>
         /// Resolved on first use and cached per service instance. A resolution failure becomes
-        /// FaultException&lt;FileFault&gt; with the full exception text as its reason, which is
-        /// sent to the client. Nothing is cached then, so the next call tries again.
+        /// FaultException&lt;FileFault&gt; with a fixed reason; the exception's text stays on the
+        /// server. Nothing is cached then, so the next call tries again.
         /// </summary>
         private IFiles _Files
         {
@@ -99,10 +99,10 @@ namespace Autodesk.Social.Files.Services
                     {
                         _filesValue = CastleClassFactory.Instance.Resolve<IFiles>();
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                         var fault = new FileFault();
-                        throw new FaultException<FileFault>(fault, new FaultReason(e.ToString()));
+                        throw new FaultException<FileFault>(fault, new FaultReason("The file service is not available."));
                     }
                 }
                 return _filesValue;

@@ -225,7 +225,11 @@ namespace Autodesk.Social.Services.Files
                 // We already finished uploading - there's nothing to do.
                 return;
             }
-            _fileStorage.AbortSave(uploadId);
+            // A save in progress deletes the temporary file in its abort callback.
+            if (!_fileStorage.AbortSave(uploadId))
+            {
+                _fileIO.DeleteFile(_GetUploadPath(uploadId));
+            }
             _fileRepository.DeleteFile(fileBeingUploaded);
         }
 
@@ -324,6 +328,7 @@ namespace Autodesk.Social.Services.Files
 
         private void _DeleteFile(Repository.File file)
         {
+            _fileIO.DeleteFile(_GetUploadPath(file.Id));
             _fileRepository.DeleteFile(file);
         }
 
@@ -371,8 +376,10 @@ namespace Autodesk.Social.Services.Files
         private int _StoreChunkToDisk(string uploadId, Stream chunkStream, long maxBytes)
         {
             var fileNameForDiskUpload = _GetUploadPath(uploadId);                
-            using (Stream diskVersionStream = _fileIO.Open(fileNameForDiskUpload, FileMode.Append, FileAccess.Write))
+            using (Stream diskVersionStream = _fileIO.Open(fileNameForDiskUpload, FileMode.OpenOrCreate, FileAccess.Write))
             {
+                // Appends; a rejected chunk is cut off again, so the file keeps only counted bytes.
+                var lengthBefore = diskVersionStream.Seek(0, SeekOrigin.End);
                 var numberOfBytesRead = 0;
                 int numberOfBytesJustRead;
                 var bytes = new byte[32768];
@@ -382,6 +389,7 @@ namespace Autodesk.Social.Services.Files
                     numberOfBytesJustRead = chunkStream.Read(bytes, 0, 32768);
                     if ((long)numberOfBytesRead + numberOfBytesJustRead > maxBytes)
                     {
+                        diskVersionStream.SetLength(lengthBefore);
                         throw new FileTooLargeException("Chunk exceeds the expected file size for file " + uploadId);
                     }
                     diskVersionStream.Write(bytes, 0, numberOfBytesJustRead);

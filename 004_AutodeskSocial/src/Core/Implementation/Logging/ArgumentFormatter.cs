@@ -85,8 +85,7 @@ namespace Autodesk.Social.Core.Implementation.Logging
         private static string _GetEnumerableArgType(Type enumerableType, object value, out int count)
         {
             // The count stays 3 when the size is unknown (multi-rank arrays, non-ICollection
-            // sequences); it drives the separators and the trailing "..." below. Example: int[5]
-            // gives "System.Int32[5]".
+            // sequences); it appears only in the type text. Example: int[5] gives "System.Int32[5]".
             count = 3;
             string type;
             if (enumerableType.IsArray)
@@ -123,8 +122,8 @@ namespace Autodesk.Social.Core.Implementation.Logging
         }
 
         /// <summary>
-        /// Example: {1,2,3,4,5} with count 5 gives "{ 1, 2, 3, ... }", {1,2} with count 2 gives "{
-        /// 1, 2 }", and an empty collection gives "{  }".
+        /// Example: {1,2,3,4,5} gives "{ 1, 2, 3, ... }", {1,2} gives "{ 1, 2 }", and an empty
+        /// collection gives "{  }", whatever the count; the "..." shows that elements were left out.
         /// </summary>
         private static string _GetEnumerableArgumentValues(IEnumerable enumerable, int nbElemsInCollection)
         {
@@ -134,24 +133,20 @@ namespace Autodesk.Social.Core.Implementation.Logging
             int nbElementsLogged = 0;
             foreach (object obj in enumerable)
             {
+                if (nbElementsLogged > 0)
+                {
+                    sb.Append(", ");
+                }
+
                 if (nbElementsLogged == _MAX_ELEMENTS_TO_LOG)
                 {
+                    sb.Append("...");
                     break;
                 }
 
                 sb.Append(_GetValue(obj));
 
-                if (nbElementsLogged < nbElemsInCollection - 1)
-                {
-                    sb.Append(", ");
-                }
-
                 nbElementsLogged++;
-            }
-
-            if (nbElemsInCollection > _MAX_ELEMENTS_TO_LOG)
-            {
-                sb.Append("...");
             }
 
             sb.Append(" }");

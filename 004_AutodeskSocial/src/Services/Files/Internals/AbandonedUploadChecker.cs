@@ -57,6 +57,8 @@ namespace Autodesk.Social.Services.Files.Internals
                 {
                     return;
                 }
+                // Only a check that runs restarts the interval.
+                _lastAbandonmentCheck = DateTime.Now;
                 Logger.Info("Running check for abandoned versions");
                 _DeleteAbandonedVersions(fileRepository, fileStorage);
             }
@@ -67,7 +69,6 @@ namespace Autodesk.Social.Services.Files.Internals
             }
             finally
             {
-                _lastAbandonmentCheck = DateTime.Now;
                 _abandonmentCheckLock.ReleaseMutex();
             }
         }

@@ -135,6 +135,14 @@ namespace Autodesk.Social.Services.Files.Internals
             {
                 workItem.CallbackInfo.ErrorCallback(workItem.CallbackInfo.CallbackContext, e);
             }
+            finally
+            {
+                // A finished save can no longer be aborted; its name may be saved again.
+                lock (_saveAbortEvents)
+                {
+                    _saveAbortEvents.Remove(new KeyValuePair<string, ManualResetEvent>(workItem.FileNameToSaveAs, workItem.AbortUploadEvent));
+                }
+            }
         }
 
         private static string ShowTimeSpanProperties(TimeSpan interval)
@@ -182,6 +190,8 @@ namespace Autodesk.Social.Services.Files.Internals
                             // Check to see if we should quit saving the file
                             if (abortUploadEvent != null && abortUploadEvent.WaitOne(0))
                             {
+                                // Closed first, so the abort callback can delete the file it reads from.
+                                streamToSave.Close();
                                 callbackInfo.AbortCallback(callbackInfo.CallbackContext);
                                 outputFileStream.Close();
                                 _fileIO.DeleteFile(diskFileName);

@@ -88,17 +88,14 @@ namespace Autodesk.Social.Services.Files.Internals
             // The client reports the outcome of the callback through a "success" value in the response
             using (var stream = response.GetResponseStream())
             {
-                // just get some amount of data
-                byte[] buffer = new byte[1024];
-                var bytesRead = stream.Read(buffer, 0, buffer.Length);
-                string content = Encoding.UTF8.GetString(buffer, 0, bytesRead);
+                string content = new StreamReader(stream, Encoding.UTF8).ReadToEnd();
 
                 // and try to find success flag in content
                 var serializer = new JavaScriptSerializer();
                 var resultObject = serializer.Deserialize<Dictionary<string, object>>(content);
                 
                 object isSuccess;
-                if (resultObject.TryGetValue("success", out isSuccess) && isSuccess is bool)
+                if (resultObject != null && resultObject.TryGetValue("success", out isSuccess) && isSuccess is bool)
                 {
                     if (((bool) isSuccess)==false)
                         Logger.ErrorFormat("Callback failed for {0} with fileId {1}", url, callbackData.UploadId);
