@@ -86,8 +86,8 @@ namespace Autodesk.Social.Files.Services
 
         /// <summary>
         /// Resolved on first use and cached per service instance. A resolution failure becomes
-        /// FaultException&lt;FileFault&gt; with a fixed reason; the exception's text stays on the
-        /// server. Nothing is cached then, so the next call tries again.
+        /// FaultException&lt;FileFault&gt; with a fixed reason, so no exception text reaches the
+        /// client. Nothing is cached then, so the next call tries again.
         /// </summary>
         private IFiles _Files
         {
