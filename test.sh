@@ -27,9 +27,9 @@ done
 exec 9>&-
 
 dotnet build Backend.sln -c Release -nologo -v q || exit 1
-# The Files web service (folder 004) on 127.0.0.1:5044, for its client tests.
+# The Files web service (part 004) on 127.0.0.1:5044, for its client tests.
 if ! (echo > /dev/tcp/127.0.0.1/5044) 2>/dev/null; then
-  bash 004_AutodeskSocial/start.sh || exit 1
+  bash Autodesk.Social/start.sh || exit 1
   started=($(cat .servers/files/pids))
   trap 'kill "${started[@]}" 2>/dev/null; true' EXIT
 fi

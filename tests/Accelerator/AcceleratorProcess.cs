@@ -20,7 +20,7 @@ namespace Tests.Accelerator
     {
         private const string Name = "Autodesk.RevitServer.Client.Accelerator";
         private static readonly string BinDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-            "..", "..", "..", "008_AutodeskRevitServerClientAcceler", "bin", "Release"));
+            "..", "..", "..", "Autodesk.RevitServer.Client.Accelerator", "bin", "Release"));
         private readonly List<Process> processes = new List<Process>();
         private ChannelFactory<IPacService> factory;
 

@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests.Files
 {
     // The jobs of the Files web service, through its client wrappers, against the service that
-    // 004_AutodeskSocial/start.sh runs on 127.0.0.1:5044 (test.sh starts it).
+    // Autodesk.Social/start.sh runs on 127.0.0.1:5044 (test.sh starts it).
     public class FilesServiceTests
     {
         static readonly Wrappers.FileUploadServiceClient Upload = new Wrappers.FileUploadServiceClient();

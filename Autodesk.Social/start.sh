@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts the Files web service at http://127.0.0.1:5044/Files.svc (endpoints upload, download,
-# files): fastcgi-mono-server4 runs the web/ application behind nginx, with the CouchDB-style
+# files): fastcgi-mono-server4 runs the host/web/ application behind nginx, with the CouchDB-style
 # document server it needs (pouchdb-server on 127.0.0.1:5984). They keep running; logs and the
 # started pids are under .servers/files/ at the repository root.
 set -eu
@@ -14,13 +14,13 @@ if ! (echo > /dev/tcp/127.0.0.1/5984) 2>/dev/null; then
   (cd .servers && exec ../node_modules/.bin/pouchdb-server --in-memory -o 127.0.0.1 -p 5984 > pouchdb.log 2>&1) &
   echo $! >> $run/pids
 fi
-web=004_AutodeskSocial/web
-[ -f 004_AutodeskSocial/bin/Release/Autodesk.Social.dll ] || dotnet build 004_AutodeskSocial/Autodesk.Social.csproj -c Release -nologo -v q
-mkdir -p $web/bin && cp 004_AutodeskSocial/bin/Release/*.dll $web/bin/
+web=Autodesk.Social/host/web
+[ -f Autodesk.Social/bin/Release/Autodesk.Social.dll ] || dotnet build Autodesk.Social/Autodesk.Social.csproj -c Release -nologo -v q
+mkdir -p $web/bin && cp Autodesk.Social/bin/Release/*.dll $web/bin/
 if ! (echo > /dev/tcp/127.0.0.1/5044) 2>/dev/null; then
   fastcgi-mono-server4 /applications=/:$PWD/$web /socket=tcp:127.0.0.1:5045 > $run/fastcgi.log 2>&1 &
   echo $! >> $run/pids
-  sed "s#@WEB@#$PWD/$web#" 004_AutodeskSocial/host/nginx.conf > $run/nginx.conf
+  sed "s#@WEB@#$PWD/$web#" Autodesk.Social/host/nginx.conf > $run/nginx.conf
   nginx -p $PWD/$run/ -c $PWD/$run/nginx.conf > $run/nginx.log 2>&1 &
   echo $! >> $run/pids
 fi
