@@ -32,11 +32,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Helper.Logging
         private enum LogLevel
         {
             LOG_INFO,
-            /// <summary>
-            /// The misspelling is used in the switches below and must be renamed everywhere at
-            /// once.
-            /// </summary>
-            LOG_WANR,
+            LOG_WARN,
             LOG_ERROR,
         }
 
@@ -170,7 +166,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Helper.Logging
                     case LogLevel.LOG_INFO:
                         Log.Info(e);
                         break;
-                    case LogLevel.LOG_WANR:
+                    case LogLevel.LOG_WARN:
                         Log.Warn(e);
                         break;
                     default:
@@ -299,7 +295,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Helper.Logging
                     case FaultException<ModelDataAccessTokenInvalidFault> _:
                     case FaultException<UnauthorizedResourceFault> _:
                     case FaultException<UnauthenticatedUserFault> _:
-                        return LogLevel.LOG_WANR;
+                        return LogLevel.LOG_WARN;
                     // These cases return the same level as default; they name known corruption
                     // faults explicitly.
                     case FaultException<ModelCorruptedFault> _:
