@@ -43,13 +43,13 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Helper.Logging
         public void Intercept(IInvocation invocation)
         {
             //Add version stack context property during logging. Will become part of the logged message.
-            Assembly contractAssembly = Assembly.GetAssembly(invocation.TargetType);
+            Assembly targetAssembly = Assembly.GetAssembly(invocation.TargetType);
             // Prefers AssemblyFileVersion and falls back to the assembly version when the
             // attribute is absent. Both are read from the target type's assembly.
-            object[] versionInfo = contractAssembly.GetCustomAttributes(typeof(AssemblyFileVersionAttribute), true);
+            object[] versionInfo = targetAssembly.GetCustomAttributes(typeof(AssemblyFileVersionAttribute), true);
             string version = null;
             if (versionInfo != null && versionInfo.Length > 0) version = ((AssemblyFileVersionAttribute)versionInfo[0]).Version;
-            else version = contractAssembly.GetName().Version.ToString();
+            else version = targetAssembly.GetName().Version.ToString();
             Log.AddContextProperty(ContextProperty_Version, version);
 
             // A new GUID for each intercepted call, so log lines from one call can be grouped
