@@ -27,7 +27,7 @@ namespace Tests.Logging
             return dir;
         }
 
-        // As 007's Accelerator.InitLogging does it.
+        // As Accelerator.InitLogging does it.
         static string RegisterLog4Net()
         {
             var dir = NewDir();
