@@ -157,8 +157,7 @@ namespace Autodesk.Dorvanex.Diagnostics.log4net
                 // Do not log log4net internal stuff
                 if (key != null && !key.StartsWith("log4net:"))
                 {
-                    object val = entry.Value == null ? null : entry.Value;
-                    dict[key] = val;
+                    dict[key] = entry.Value;
                 }
             }
         }

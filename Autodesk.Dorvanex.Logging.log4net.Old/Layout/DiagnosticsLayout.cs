@@ -108,8 +108,7 @@ namespace Autodesk.Dorvanex.Logging.log4net.Old.Layout
                     continue;
                 }
 
-                var value = pair.Value == null ? null : pair.Value;
-                dict[key] = value;
+                dict[key] = pair.Value;
             }
         }
 
