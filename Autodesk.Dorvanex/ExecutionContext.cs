@@ -71,10 +71,7 @@ namespace Autodesk.Dorvanex
 
             // The child context is built by the container, not with new, so IExecutionContext must
             // be registered for the child to resolve it.
-            IExecutionContext childContext =
-                childContainer.Resolve<IExecutionContext>();
-
-            return childContext;
+            return childContainer.Resolve<IExecutionContext>();
         }
         #endregion
 

@@ -110,8 +110,7 @@ namespace Autodesk.Dorvanex.Configuration
         /// </summary>
         public static T GetSection<T>(string sectionGroupName, string sectionName) where T : ConfigurationSection
         {
-            var section = GetSection(sectionGroupName, sectionName);
-            return section as T;
+            return GetSection(sectionGroupName, sectionName) as T;
         }
 
         public static T GetSection<T>(string sectionName) where T : ConfigurationSection

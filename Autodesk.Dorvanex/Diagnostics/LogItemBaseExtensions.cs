@@ -216,8 +216,7 @@ namespace Autodesk.Dorvanex.Diagnostics
 
             // An empty sequence joins to an empty string, which is not the "N.A" placeholder, so a
             // later non-overwriting set will not replace it.
-            var values = string.Join(",", value);
-            item.SetProperty(BaseFacet.FacetsIncluded, values, overwrite);
+            item.SetProperty(BaseFacet.FacetsIncluded, string.Join(",", value), overwrite);
         }
 
         /// <summary>
