@@ -120,7 +120,7 @@ namespace Autodesk.Dorvanex.Diagnostics
         /// <param name="name">The name of the metric.</param>
         /// <param name="value">The value to log.</param>
         /// <param name="epoch">The epoch timestamp to log.</param>
-        public void Raw(string name, int value, long? epoch = default(long?))
+        public void Raw(string name, int value, long? epoch = null)
         {
         }
 
