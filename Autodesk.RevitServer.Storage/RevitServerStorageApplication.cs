@@ -21,9 +21,9 @@ namespace Autodesk.RevitServer.Storage
         {
             // A "provider" entry that is present but not a string is treated the same as a missing
             // one, so it falls back to the configured default.
-            object obj;
-            properties.TryGetValue("provider", out obj);
-            string provider = (obj as string);
+            object providerValue;
+            properties.TryGetValue("provider", out providerValue);
+            string provider = (providerValue as string);
 
 
             if (provider == null)
@@ -51,10 +51,10 @@ namespace Autodesk.RevitServer.Storage
                 throw new ArgumentException("Only S3 and fileSystem providers are supported");
             }
 
-            object obj1a;
-            properties.TryGetValue("S3HashingAlgorithm", out obj1a);
+            object hashingAlgorithmValue;
+            properties.TryGetValue("S3HashingAlgorithm", out hashingAlgorithmValue);
             // A missing entry or a null value both select MD5.
-            if (obj1a == null)
+            if (hashingAlgorithmValue == null)
             {
                 context.Container.TryRegisterType<IStreamHasher, StreamHasher>(
                     new InjectionMember[]
@@ -64,9 +64,9 @@ namespace Autodesk.RevitServer.Storage
             {
                 // The value must already be the enum; a string such as "MD5" is rejected rather
                 // than parsed.
-                if (obj1a is S3HashingAlgorithm)
+                if (hashingAlgorithmValue is S3HashingAlgorithm)
                 {
-                    S3HashingAlgorithm hashAlgorithm = (S3HashingAlgorithm)obj1a;
+                    S3HashingAlgorithm hashAlgorithm = (S3HashingAlgorithm)hashingAlgorithmValue;
                     context.Container.TryRegisterType<IStreamHasher, StreamHasher>(
                         new InjectionMember[]
                             { new InjectionConstructor(hashAlgorithm) });

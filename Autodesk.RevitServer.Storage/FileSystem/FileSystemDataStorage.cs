@@ -118,15 +118,15 @@ namespace Autodesk.RevitServer.Storage.FileSystem
             // Each copy is awaited before the next one is started, so the copies run one at a
             // time. WhenAll then only re-observes tasks that have already finished.
             var tasks = new System.Collections.Generic.Queue<Task>();
-            foreach (var iter in request.KeyPathMapping)
+            foreach (var entry in request.KeyPathMapping)
             {
                 var task = Task.Run(() =>
                     {
                         // Each task uses its own foreach variable, so every task copies its own
                         // key to its own target path.
-                        var sourcePath = CreateFilePath(request, request.ProjectId, request.ModelId, iter.Key);
+                        var sourcePath = CreateFilePath(request, request.ProjectId, request.ModelId, entry.Key);
                         cancellationToken.ThrowIfCancellationRequested();
-                        SafeCopy(sourcePath, iter.Value);
+                        SafeCopy(sourcePath, entry.Value);
                     },
                     cancellationToken
                 );

@@ -177,11 +177,11 @@ namespace Autodesk.RevitServer.Storage.S3
             // The width starts at the configured initial value on every call and carries over
             // between outer retries within the same call.
             int maxDownloadThreadNum = InitialDownloadThreadsNum;
-            int retriedTimes = 3;
+            int attemptsLeft = 3;
             // The whole download is attempted at most three times. A WebException, either alone or
             // inside an AggregateException, is logged and swallowed, so the next attempt can
             // start. The third attempt's failure is thrown to the caller.
-            while(retriedTimes-- > 0)
+            while(attemptsLeft-- > 0)
             {
                 try
                 {
@@ -203,12 +203,12 @@ namespace Autodesk.RevitServer.Storage.S3
                                 // is built fresh on each outer retry, so a retry downloads every
                                 // file again.
                                 ConcurrentDictionary<string, string> allToDownload = new ConcurrentDictionary<string, string>(request.KeyPathMapping);
-                                int j = 0;
+                                int cleanPasses = 0;
                                 while (allToDownload.Count > 0)
                                 {
                                     try
                                     {
-                                        var po = new ParallelOptions()
+                                        var parallelOptions = new ParallelOptions()
                                         {
                                             MaxDegreeOfParallelism = maxDownloadThreadNum,
                                             CancellationToken = cancellationToken
@@ -219,24 +219,24 @@ namespace Autodesk.RevitServer.Storage.S3
                                         // allToDownload, so the next pass takes the next batch,
                                         // and the loop ends once the dictionary is empty. If a
                                         // pass fails, whatever it did not remove is tried again.
-                                        Parallel.ForEach(allToDownload.Take(maxDownloadThreadNum), po, entry =>
+                                        Parallel.ForEach(allToDownload.Take(maxDownloadThreadNum), parallelOptions, entry =>
                                        {
                                            // Cancellation is checked before each file starts, so a
                                            // file that has already begun downloading is not
                                            // interrupted.
-                                           po.CancellationToken.ThrowIfCancellationRequested();
+                                           parallelOptions.CancellationToken.ThrowIfCancellationRequested();
                                            string key = CreateKey(request.ProjectId, request.ModelId, entry.Key);
                                            transfer.Download(entry.Value, bucket, key);
                                            allToDownload.TryRemove(entry.Key, out _);
                                        });
-                                        j++;
+                                        cleanPasses++;
                                     }
                                     catch (AggregateException ae)
                                     {
                                         // Any failure resets the run of successful passes, so
                                         // concurrency grows again only after more than three clean
                                         // passes at the new, lower width.
-                                        j = 0;
+                                        cleanPasses = 0;
                                         // Handle rethrows a new AggregateException holding
                                         // whatever the predicate did not handle. Only connection
                                         // resets count as handled, whether they come as a
@@ -276,11 +276,11 @@ namespace Autodesk.RevitServer.Storage.S3
                                     // doubles, for example 32 to 64 to 128. It stops doubling once
                                     // it reaches MaxDownloadThreadsNum. A width that is already at
                                     // or above the cap never grows, but nothing here lowers it.
-                                    if (j > 3 && maxDownloadThreadNum < MaxDownloadThreadsNum)
+                                    if (cleanPasses > 3 && maxDownloadThreadNum < MaxDownloadThreadsNum)
                                     {
                                         // increase HTTP probe
                                         maxDownloadThreadNum = maxDownloadThreadNum * 2;
-                                        j = 0;
+                                        cleanPasses = 0;
                                     }
                                 }
                             }
@@ -289,9 +289,9 @@ namespace Autodesk.RevitServer.Storage.S3
                     }
 
                     // Setting the counter to zero ends the while loop after a successful attempt.
-                    retriedTimes = 0;
+                    attemptsLeft = 0;
                 }
-                catch (AggregateException ae) when (retriedTimes > 0)
+                catch (AggregateException ae) when (attemptsLeft > 0)
                 {
                     // Handle rethrows any exception that is not a WebException, and that ends the
                     // retries at once.
@@ -302,7 +302,7 @@ namespace Autodesk.RevitServer.Storage.S3
                         return handled;
                     });
                 }
-                catch (WebException) when (retriedTimes > 0)
+                catch (WebException) when (attemptsLeft > 0)
                 {
                 }
             }
@@ -976,7 +976,7 @@ namespace Autodesk.RevitServer.Storage.S3
         /// <param name="transferRequest">The upload request.</param>
         private void ApplyHash(Guid correlationId, ref TransferUtilityUploadRequest transferRequest)
         {
-            var md5Header = _hasher.HeaderName;
+            var hashHeader = _hasher.HeaderName;
             
             try
             {
@@ -993,13 +993,13 @@ namespace Autodesk.RevitServer.Storage.S3
                     
                 }
 
-                transferRequest.Metadata.Add(md5Header, hash);
-                _logger.Log(LogLevel.Debug, $"ApplyHash: Correlation Id {correlationId} Hash {hash} Algorithm {md5Header}");
+                transferRequest.Metadata.Add(hashHeader, hash);
+                _logger.Log(LogLevel.Debug, $"ApplyHash: Correlation Id {correlationId} Hash {hash} Algorithm {hashHeader}");
                 return;
             }
             catch (Exception ex)
             {
-                string msg = $"ApplyHash: Correlation Id {correlationId} Algorithm {md5Header}";
+                string msg = $"ApplyHash: Correlation Id {correlationId} Algorithm {hashHeader}";
                 _logger.LogError(ex, msg);
                 throw;
             }
