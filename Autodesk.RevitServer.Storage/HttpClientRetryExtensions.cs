@@ -139,7 +139,7 @@ namespace Autodesk.RevitServer.Storage
             HttpResponseMessage response = null;
             try
             {
-                var results = await retry.ExecuteAsync(async () =>
+                response = await retry.ExecuteAsync(async () =>
                 {
                     var clientResponse = await clientRequest().ConfigureAwait(false);
                     // The failing response of the previous attempt is released.
@@ -160,9 +160,6 @@ namespace Autodesk.RevitServer.Storage
                     return response;
 
                 }, cancellationToken).ConfigureAwait(false);
-
-                response = results;
-
             }
             // This catch clause will not be hit unless none of requests in the retry policy succeed;
             // when no attempt produced a response the exception propagates.

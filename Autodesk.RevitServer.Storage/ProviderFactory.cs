@@ -98,11 +98,9 @@ namespace Autodesk.RevitServer.Storage
         public static IEnumerable<string> RegisteredProviders()
         {
             // Lazy query; each enumeration reads the container's registrations at that moment.
-            IEnumerable<string> registeredProviders = _container.Registrations
+            return _container.Registrations
                 .Where(reg => reg.RegisteredType == typeof(IDataStorage))
                 .Select(reg => reg.Name);
-
-            return registeredProviders;
         }
 
         public static void RegisterProvider(string providerName, Type dataStorageProviderType)

@@ -26,30 +26,28 @@ namespace Autodesk.RevitServer.Storage.Logging
             telemetryEvent.Add(HttpLoggingFields.RequestHeaders, ToHeadersString(HeadersToMap(request?.Headers),
                 _headerPrefix));
 
-            var requestEvent = telemetryEvent;
-
             // The duration field appears only when the duration is positive. A zero or negative
             // duration leaves the key out entirely.
             if (durationInMilliseconds > 0)
             {
-                requestEvent.Add(HttpLoggingFields.Duration, durationInMilliseconds);
+                telemetryEvent.Add(HttpLoggingFields.Duration, durationInMilliseconds);
             }
 
             if (response != null)
             {
                 // StatusCode is stored as the enum value, not as a number or a string.
-                requestEvent.Add(HttpLoggingFields.ResponseCode, response?.StatusCode);
+                telemetryEvent.Add(HttpLoggingFields.ResponseCode, response?.StatusCode);
 
                 var headers = ToHeadersString(HeadersToMap(response.Headers), _headerPrefix);
                 // The response headers key is added only when at least one x-ads header survives
                 // filtering and redaction.
                 if (!string.IsNullOrWhiteSpace(headers))
                 {
-                    requestEvent.Add(HttpLoggingFields.ResponseHeaders, headers);
+                    telemetryEvent.Add(HttpLoggingFields.ResponseHeaders, headers);
                 }
             }
 
-            return requestEvent;
+            return telemetryEvent;
         }
 
 
