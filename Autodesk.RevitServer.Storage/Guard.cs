@@ -48,7 +48,7 @@ namespace Autodesk.RevitServer.Storage
         }
 
         /// <summary>
-        /// Checks for valid <see cref="InvalidRequest(IGetMultipleModelDataToFilesRequest)"/>.
+        /// Checks for valid <see cref="IGetMultipleModelDataToFilesRequest"/>.
         /// </summary>
         /// <param name="request"></param>
         public static void InvalidRequest(IGetMultipleModelDataToFilesRequest request)
