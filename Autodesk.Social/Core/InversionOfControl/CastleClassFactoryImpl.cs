@@ -61,16 +61,16 @@ namespace Autodesk.Social.Core.InversionOfControl
         public override T Resolve<T>(string key)
         {
             object instance = _Container.Resolve(key, typeof(T));
-            var t = (instance as T);
+            var component = (instance as T);
 
-            if (instance != null && t == null)
+            if (instance != null && component == null)
             {
                 string msg = string.Format(CultureInfo.InvariantCulture,
                     "Could not cast IoC component associated with key {0} to type {1}", key, typeof(T));
                 throw new InversionOfControlException(msg);
             }
 
-            return t;
+            return component;
         }
 
         public override T Resolve<T>(string key, IDictionary arguments)

@@ -89,14 +89,14 @@ namespace Autodesk.Social.DocumentDatabase.RepositoryImplementation
                 };
 
             IDocumentDatabaseQuery query = QueryFactory.CreateMultipleFieldQuery( fieldValuesForMultipleFieldSearch );
-            IEnumerable<IDocument> document = query.Execute(GetDatabase(), null);
+            IEnumerable<IDocument> documents = query.Execute(GetDatabase(), null);
 
-            if (document.Count() == 0)
+            if (documents.Count() == 0)
             {
                 throw new ResourceNotFoundException("Could not find document with id " + docId + " to delete");
             }
 
-            foreach (IDocument doc in document)
+            foreach (IDocument doc in documents)
             {
                 doc.Delete();
             }
@@ -235,11 +235,11 @@ namespace Autodesk.Social.DocumentDatabase.RepositoryImplementation
             {
                 if (pagingAndSortingInfo.SortOrder == SortOrder.Ascending)
                 {
-                    documents = documents.OrderBy(a => _GetDocumentFieldValue(pagingAndSortingInfo.SortField, a));
+                    documents = documents.OrderBy(doc => _GetDocumentFieldValue(pagingAndSortingInfo.SortField, doc));
                 }
                 else
                 {
-                    documents = documents.OrderByDescending(a => _GetDocumentFieldValue(pagingAndSortingInfo.SortField, a));
+                    documents = documents.OrderByDescending(doc => _GetDocumentFieldValue(pagingAndSortingInfo.SortField, doc));
                 }
             }
 

@@ -131,7 +131,7 @@ namespace Autodesk.Social.Core.Implementation.Logging
             sb.Append("{ ");
 
             int nbElementsLogged = 0;
-            foreach (object obj in enumerable)
+            foreach (object element in enumerable)
             {
                 if (nbElementsLogged > 0)
                 {
@@ -144,7 +144,7 @@ namespace Autodesk.Social.Core.Implementation.Logging
                     break;
                 }
 
-                sb.Append(_GetValue(obj));
+                sb.Append(_GetValue(element));
 
                 nbElementsLogged++;
             }
@@ -172,8 +172,8 @@ namespace Autodesk.Social.Core.Implementation.Logging
 
             if (item is DictionaryEntry)
             {
-                DictionaryEntry d = (DictionaryEntry)item;
-                return string.Format(CultureInfo.InvariantCulture, "{0}={1}", d.Key, d.Value);
+                DictionaryEntry entry = (DictionaryEntry)item;
+                return string.Format(CultureInfo.InvariantCulture, "{0}={1}", entry.Key, entry.Value);
             }
 
             return item.ToString();

@@ -14,12 +14,12 @@ namespace Autodesk.Social.Services.Files.ServiceContracts.Client
             Autodesk.Social.Services.Files.ServiceContracts.Client.Internals.FileDownloadServiceClient client = new Autodesk.Social.Services.Files.ServiceContracts.Client.Internals.FileDownloadServiceClient("download");
             try
             {
-                Stream s;
-                long l;
-                Dictionary<string, object> d = client.DownloadFile(ref request.FileId, out l, out s);
+                Stream stream;
+                long streamLength;
+                Dictionary<string, object> attributes = client.DownloadFile(ref request.FileId, out streamLength, out stream);
 
                 client.Close();
-                return new FileDownloadMessageStream(d, request.FileId, l, s);
+                return new FileDownloadMessageStream(attributes, request.FileId, streamLength, stream);
             }
             catch (Exception)
             {
