@@ -35,8 +35,7 @@ namespace Autodesk.Social.Core
         /// </summary>
         public static void WrapAndRethrowException(Exception exception)
         {
-            Exception newException = WrapException(exception);
-            throw newException;
+            throw WrapException(exception);
         }
 
         /// <summary>

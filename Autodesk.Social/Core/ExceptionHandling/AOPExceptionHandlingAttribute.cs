@@ -39,8 +39,7 @@ namespace Autodesk.Social.Core.ExceptionHandling
             // if the exception has a constructor that takes (message, innerException), then use that
             if (constructorInfo != null)
             {
-                Exception newException = (Exception)constructorInfo.Invoke(new object[] { originalException.Message, originalException });
-                return newException;
+                return (Exception)constructorInfo.Invoke(new object[] { originalException.Message, originalException });
             }
 
 
@@ -48,8 +47,7 @@ namespace Autodesk.Social.Core.ExceptionHandling
             // otherwise, if the exception type has a constructor that takes a message, use that
             if (constructorInfo != null)
             {
-                Exception newException = (Exception)constructorInfo.Invoke(new object[] { originalException.Message });
-                return newException;
+                return (Exception)constructorInfo.Invoke(new object[] { originalException.Message });
             }
 
 
@@ -57,8 +55,7 @@ namespace Autodesk.Social.Core.ExceptionHandling
             // otherwise, if the exception type has a constructor that takes no params, use that
             if (constructorInfo != null)
             {
-                Exception newException = (Exception)constructorInfo.Invoke(new object[] { });
-                return newException;
+                return (Exception)constructorInfo.Invoke(new object[] { });
             }
 
             // Reached only when the type has none of the three constructor shapes.

@@ -80,9 +80,7 @@ namespace Autodesk.Social.Core.ExceptionHandling
 
             object fault = _ConstructFault(faultType);
 
-            Exception faultException = _ConstructFaultException(faultType, exception, fault);
-
-            return faultException;
+            return _ConstructFaultException(faultType, exception, fault);
         }
 
         private static Exception _ConstructFaultException(Type faultType, Exception exception, object fault)

@@ -31,9 +31,7 @@ namespace Autodesk.Social.DocumentDatabase.RepositoryImplementation
 
             // Select is lazy: documents are mapped only when the result is enumerated, and again
             // on each enumeration.
-            IEnumerable<T> results = queryResults.Select(d => CreateResult<T>(d));
-
-            return results;
+            return queryResults.Select(d => CreateResult<T>(d));
         }
 
         /// <summary>
@@ -51,8 +49,7 @@ namespace Autodesk.Social.DocumentDatabase.RepositoryImplementation
                 return result;
             }
 
-            result = doc.DeserializeToObject<T>();
-            return result;
+            return doc.DeserializeToObject<T>();
         }
     }
 }

@@ -134,14 +134,7 @@ namespace Autodesk.Social.DocumentDatabase.RepositoryImplementation
             IDocumentDatabaseQuery query = QueryFactory.CreateByMultipleIdsQuery(ids);
             IEnumerable<IDocument> documents = query.Execute(GetDatabase(), pagingAndSortingInfo);
 
-            IEnumerable<T> results = documents.Select(
-                d =>
-                {
-                    T t = d.DeserializeToObject<T>();
-                    return t;
-                });
-
-            return results;
+            return documents.Select(d => d.DeserializeToObject<T>());
         }
 
         /// <summary>
@@ -152,8 +145,7 @@ namespace Autodesk.Social.DocumentDatabase.RepositoryImplementation
         {
             try
             {
-                IEnumerable<T> results = QueryExecutor.ExecuteQueryWithCorrectTypeReturnedFromQuery<T>(GetDatabase(), query, pagingAndSortingInfo);
-                return results;
+                return QueryExecutor.ExecuteQueryWithCorrectTypeReturnedFromQuery<T>(GetDatabase(), query, pagingAndSortingInfo);
             }
             catch (ResourceNotFoundException)
             {
@@ -161,8 +153,7 @@ namespace Autodesk.Social.DocumentDatabase.RepositoryImplementation
                 //In that case, retry one more time with a new db
                 _database = null;
 
-                IEnumerable<T> results = QueryExecutor.ExecuteQueryWithCorrectTypeReturnedFromQuery<T>(GetDatabase(), query, pagingAndSortingInfo);
-                return results;
+                return QueryExecutor.ExecuteQueryWithCorrectTypeReturnedFromQuery<T>(GetDatabase(), query, pagingAndSortingInfo);
             }
         }
 

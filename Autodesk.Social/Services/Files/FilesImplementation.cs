@@ -196,15 +196,13 @@ namespace Autodesk.Social.Services.Files
             }
 
             var fileStream = _fileStorage.GetFileContents(fileId);
-            var message2 = new FileDownloadMessageStream
+            return new FileDownloadMessageStream
                 {
                     FileId = fileId, 
                     StreamLength = file.Size, 
                     Stream = fileStream,
                     Attributes = file.Attributes
                 };
-
-            return message2;
         }
 
         /// <summary>

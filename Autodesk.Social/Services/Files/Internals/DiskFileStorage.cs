@@ -85,8 +85,7 @@ namespace Autodesk.Social.Services.Files.Internals
             try
             {
                 var fileNameToRetrieve = Path.Combine(_settings.StoragePath, fileName);
-                var fileStream = _fileIO.Open(fileNameToRetrieve, FileMode.Open, FileAccess.Read);
-                return fileStream;
+                return _fileIO.Open(fileNameToRetrieve, FileMode.Open, FileAccess.Read);
             }
             catch (FileNotFoundException e)
             {
