@@ -239,7 +239,7 @@ namespace Autodesk.Social.DocumentDatabase.RepositoryImplementation
                 documents = documents.Skip(pagingAndSortingInfo.StartIndex);
             }
 
-            if (pagingAndSortingInfo.ItemsPerPage != -1)
+            if (pagingAndSortingInfo.ItemsPerPage != PagingAndSortingInfo.IncludeAllItemsConstant)
             {
                 documents = documents.Take(pagingAndSortingInfo.ItemsPerPage);
             }
