@@ -50,7 +50,7 @@ namespace Autodesk.Social.Services.Files
             _callbackSender = callbackSender;
         }
 
-        #region IFileService
+        #region IFiles
 
         /// <summary>
         /// The logger instance for this class. If no logger is set, a Null Logger instance will be used and all log messages discarded
