@@ -89,14 +89,14 @@ namespace Autodesk.Social.DocumentDatabase.RepositoryImplementation
                 };
 
             IDocumentDatabaseQuery query = QueryFactory.CreateMultipleFieldQuery( fieldValuesForMultipleFieldSearch );
-            IEnumerable<IDocument> document = query.Execute(GetDatabase(), null);
+            IEnumerable<IDocument> documents = query.Execute(GetDatabase(), null);
 
-            if (document.Count() == 0)
+            if (documents.Count() == 0)
             {
                 throw new ResourceNotFoundException("Could not find document with id " + docId + " to delete");
             }
 
-            foreach (IDocument doc in document)
+            foreach (IDocument doc in documents)
             {
                 doc.Delete();
             }
@@ -134,14 +134,7 @@ namespace Autodesk.Social.DocumentDatabase.RepositoryImplementation
             IDocumentDatabaseQuery query = QueryFactory.CreateByMultipleIdsQuery(ids);
             IEnumerable<IDocument> documents = query.Execute(GetDatabase(), pagingAndSortingInfo);
 
-            IEnumerable<T> results = documents.Select(
-                d =>
-                {
-                    T t = d.DeserializeToObject<T>();
-                    return t;
-                });
-
-            return results;
+            return documents.Select(d => d.DeserializeToObject<T>());
         }
 
         /// <summary>
@@ -152,8 +145,7 @@ namespace Autodesk.Social.DocumentDatabase.RepositoryImplementation
         {
             try
             {
-                IEnumerable<T> results = QueryExecutor.ExecuteQueryWithCorrectTypeReturnedFromQuery<T>(GetDatabase(), query, pagingAndSortingInfo);
-                return results;
+                return QueryExecutor.ExecuteQueryWithCorrectTypeReturnedFromQuery<T>(GetDatabase(), query, pagingAndSortingInfo);
             }
             catch (ResourceNotFoundException)
             {
@@ -161,8 +153,7 @@ namespace Autodesk.Social.DocumentDatabase.RepositoryImplementation
                 //In that case, retry one more time with a new db
                 _database = null;
 
-                IEnumerable<T> results = QueryExecutor.ExecuteQueryWithCorrectTypeReturnedFromQuery<T>(GetDatabase(), query, pagingAndSortingInfo);
-                return results;
+                return QueryExecutor.ExecuteQueryWithCorrectTypeReturnedFromQuery<T>(GetDatabase(), query, pagingAndSortingInfo);
             }
         }
 
@@ -235,11 +226,11 @@ namespace Autodesk.Social.DocumentDatabase.RepositoryImplementation
             {
                 if (pagingAndSortingInfo.SortOrder == SortOrder.Ascending)
                 {
-                    documents = documents.OrderBy(a => _GetDocumentFieldValue(pagingAndSortingInfo.SortField, a));
+                    documents = documents.OrderBy(doc => _GetDocumentFieldValue(pagingAndSortingInfo.SortField, doc));
                 }
                 else
                 {
-                    documents = documents.OrderByDescending(a => _GetDocumentFieldValue(pagingAndSortingInfo.SortField, a));
+                    documents = documents.OrderByDescending(doc => _GetDocumentFieldValue(pagingAndSortingInfo.SortField, doc));
                 }
             }
 
@@ -248,7 +239,7 @@ namespace Autodesk.Social.DocumentDatabase.RepositoryImplementation
                 documents = documents.Skip(pagingAndSortingInfo.StartIndex);
             }
 
-            if (pagingAndSortingInfo.ItemsPerPage != -1)
+            if (pagingAndSortingInfo.ItemsPerPage != PagingAndSortingInfo.IncludeAllItemsConstant)
             {
                 documents = documents.Take(pagingAndSortingInfo.ItemsPerPage);
             }

@@ -50,7 +50,7 @@ namespace Autodesk.Social.Services.Files
             _callbackSender = callbackSender;
         }
 
-        #region IFileService
+        #region IFiles
 
         /// <summary>
         /// The logger instance for this class. If no logger is set, a Null Logger instance will be used and all log messages discarded
@@ -196,15 +196,13 @@ namespace Autodesk.Social.Services.Files
             }
 
             var fileStream = _fileStorage.GetFileContents(fileId);
-            var message2 = new FileDownloadMessageStream
+            return new FileDownloadMessageStream
                 {
                     FileId = fileId, 
                     StreamLength = file.Size, 
                     Stream = fileStream,
                     Attributes = file.Attributes
                 };
-
-            return message2;
         }
 
         /// <summary>
