@@ -65,7 +65,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 					if (sRSStorageConfiguration == null)
 					{
 						var operationGuid = Guid.NewGuid().ToString();
-						var token = new ServiceSessionToken((pacUsername), (PacAuth.Instance.OxygenUserId), (PacAuth.Instance.OxygenAccessToken), (Environment.MachineName), (operationGuid));
+						var token = new ServiceSessionToken(pacUsername, PacAuth.Instance.OxygenUserId, PacAuth.Instance.OxygenAccessToken, Environment.MachineName, operationGuid);
 
 						if (fetcherThreadContext != null)
 						{
@@ -355,7 +355,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 				var modelMap = new ModelDataResourceMap();
 
 				var operationGuid = Guid.NewGuid().ToString();
-				var sessionToken = new ServiceModelSessionToken(modelIdentity, (pacUsername), (PacAuth.Instance.OxygenUserId), (PacAuth.Instance.OxygenAccessToken), (Environment.MachineName), (operationGuid), null, null, cacheMetadata.ProjectGuid);
+				var sessionToken = new ServiceModelSessionToken(modelIdentity, pacUsername, PacAuth.Instance.OxygenUserId, PacAuth.Instance.OxygenAccessToken, Environment.MachineName, operationGuid, null, null, cacheMetadata.ProjectGuid);
 
 				fetcherObjContext.GetLogger().Info("Calling BeginReadData");
 				fetcherObjContext.GetLogger().Info(new Dictionary<string, object>() { { "ModelGuid", modelIdentity.IdentityGUID.GUID }, { "OperationGuid", sessionToken.OperationGUID } });
@@ -417,7 +417,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 				var modelMap = new ModelDataResourceMap();
 
 				var operationGuid = Guid.NewGuid().ToString();
-				var sessionToken = new ServiceModelSessionToken(modelIdentity, (pacUsername), (PacAuth.Instance.OxygenUserId), (PacAuth.Instance.OxygenAccessToken), (Environment.MachineName), (operationGuid), null, null, projectGuid);
+				var sessionToken = new ServiceModelSessionToken(modelIdentity, pacUsername, PacAuth.Instance.OxygenUserId, PacAuth.Instance.OxygenAccessToken, Environment.MachineName, operationGuid, null, null, projectGuid);
 				try
 				{
 					// Read the data from RS with server HUD notification
@@ -464,7 +464,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 				try
 				{
 					//Ask Client serive to stop the HUD notification
-					ServiceModelSessionToken sessionToken = new ServiceModelSessionToken(modelIdentity, (pacUsername), (PacAuth.Instance.OxygenUserId), (PacAuth.Instance.OxygenAccessToken), (Environment.MachineName), (Guid.NewGuid().ToString()), null, null, projectGuid);
+					ServiceModelSessionToken sessionToken = new ServiceModelSessionToken(modelIdentity, pacUsername, PacAuth.Instance.OxygenUserId, PacAuth.Instance.OxygenAccessToken, Environment.MachineName, Guid.NewGuid().ToString(), null, null, projectGuid);
 					fetcherObjContext.GetLogger().Info("Calling EndReadData");
 					fetcherObjContext.GetLogger().Info(new Dictionary<string, object>() { { "ModelGuid", sessionToken.ModelIdentity.IdentityGUID.GUID }, { "OperationGuid", sessionToken.OperationGUID } });
 
@@ -506,7 +506,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 			using (var clientProxy = PacUtils.BuildBufferedClientProxy())
 			{
 				var operationGuid = Guid.NewGuid().ToString();
-				var sessionToken = new ServiceModelSessionToken(modelIdentity, (pacUsername), (PacAuth.Instance.OxygenUserId), (PacAuth.Instance.OxygenAccessToken), (Environment.MachineName), (operationGuid), null, null, cacheMetadata.ProjectGuid);
+				var sessionToken = new ServiceModelSessionToken(modelIdentity, pacUsername, PacAuth.Instance.OxygenUserId, PacAuth.Instance.OxygenAccessToken, Environment.MachineName, operationGuid, null, null, cacheMetadata.ProjectGuid);
 
 				resourceMap = new ModelDataResourceMap();
 
@@ -585,7 +585,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 						var locationsThatNeedFile = cacheMetadata.GetCacheModelResourceLocations(resourceFileName);
 
 						var operationGuid = Guid.NewGuid().ToString();
-						var sessionToken = new ServiceModelSessionToken(modelIdentity, (pacUsername), (PacAuth.Instance.OxygenUserId), (PacAuth.Instance.OxygenAccessToken), (Environment.MachineName), (operationGuid), null, null, cacheMetadata.ProjectGuid);
+						var sessionToken = new ServiceModelSessionToken(modelIdentity, pacUsername, PacAuth.Instance.OxygenUserId, PacAuth.Instance.OxygenAccessToken, Environment.MachineName, operationGuid, null, null, cacheMetadata.ProjectGuid);
 
 						// A duplicate resource key throws here and lands in the catch below. So
 						// does an empty location list at the next index.
