@@ -294,7 +294,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 					// Close the client
 					if (downloadProxy != null)
 					{
-						((IDisposable)downloadProxy).Dispose();
+						downloadProxy.Dispose();
 						downloadProxy = null;
 					}
 				}
