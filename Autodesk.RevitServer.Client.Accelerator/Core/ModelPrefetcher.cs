@@ -579,7 +579,6 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 				{
 					try
 					{
-						Action todo = null;
 						var resourceInfo = kvp.Key;
 						string resourceFileName = resourceInfo.ResourceFileName;
 						var locationsThatNeedFile = cacheMetadata.GetCacheModelResourceLocations(resourceFileName);
@@ -604,7 +603,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 							// task gets its own resourceInfo, locations and session token. The
 							// child logging context is created when the task runs, not when it is
 							// queued.
-							taskList.Add(todo = () => resourcesFetched[resourceInfo] =
+							taskList.Add(() => resourcesFetched[resourceInfo] =
 									Fetch(locationsThatNeedFile, sessionToken, accessToken, resourceInfo, episodeGuid, fetcherObjContext.CreateChildContext()));
 						}
 						else
