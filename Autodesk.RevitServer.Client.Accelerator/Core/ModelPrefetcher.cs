@@ -116,8 +116,8 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 			foreach (var location in metadata.CacheLocations)
 			{
 				var centralCache = System.IO.Path.Combine(metadata.ProjectLocation, "PacCache");
-				var pacCacheManager = PACHelper.GetCacheModelManager(centralCache, System.Guid.Parse(metadata.ModelGuid), metadata.CacheLocations);
-				pacCacheManager.Clear();
+				var modelCacheManager = PACHelper.GetCacheModelManager(centralCache, System.Guid.Parse(metadata.ModelGuid), metadata.CacheLocations);
+				modelCacheManager.Clear();
 				if (!FileUtils.DumpDirectory(location, null, 10, reCreateDir))
 				{
 					isDumpSuccessful = false;
@@ -494,7 +494,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 			}
 		}
 
-		private ModelDataResourceMap BeginReadDataSafely(ICacheModelManager pacCacheManager, ModelIdentity modelIdentity, CacheModelMetadata cacheMetadata, out ModelDataAccessToken accessToken)
+		private ModelDataResourceMap BeginReadDataSafely(ICacheModelManager modelCacheManager, ModelIdentity modelIdentity, CacheModelMetadata cacheMetadata, out ModelDataAccessToken accessToken)
 		{
 			// Download resources asked by client
 			int localVersion;
@@ -513,10 +513,10 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 				//At the first time PAC pulls down from the server, the modelVer version is -1;
 				//otherwise the modelVer is set to the version of the PAC cache.
 				beginModelVer = pacFirstModelVer;
-				if (pacCacheManager.LatestVersion != null)
+				if (modelCacheManager.LatestVersion != null)
 				{
-					localVersion = pacCacheManager.LatestVersion.Version.Version;
-					latestEpisodeGuid = pacCacheManager.LatestVersion.HistoryCheckInfo.LatestEpisodeGuid;
+					localVersion = modelCacheManager.LatestVersion.Version.Version;
+					latestEpisodeGuid = modelCacheManager.LatestVersion.HistoryCheckInfo.LatestEpisodeGuid;
 					beginModelVer = new ModelVersion(new VersionNumber(localVersion), new ModelHistoryCheckInfo(latestEpisodeGuid, sPreIntroductionClientModelId));
 				}
 
