@@ -65,7 +65,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 					if (sRSStorageConfiguration == null)
 					{
 						var operationGuid = Guid.NewGuid().ToString();
-						var token = new ServiceSessionToken((pacUsername), (PacAuth.Instance.OxygenUserId), (PacAuth.Instance.OxygenAccessToken), (Environment.MachineName), (operationGuid));
+						var token = new ServiceSessionToken(pacUsername, PacAuth.Instance.OxygenUserId, PacAuth.Instance.OxygenAccessToken, Environment.MachineName, operationGuid);
 
 						if (fetcherThreadContext != null)
 						{
@@ -116,8 +116,8 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 			foreach (var location in metadata.CacheLocations)
 			{
 				var centralCache = System.IO.Path.Combine(metadata.ProjectLocation, "PacCache");
-				var pacCacheManager = PACHelper.GetCacheModelManager(centralCache, System.Guid.Parse(metadata.ModelGuid), metadata.CacheLocations);
-				pacCacheManager.Clear();
+				var modelCacheManager = PACHelper.GetCacheModelManager(centralCache, System.Guid.Parse(metadata.ModelGuid), metadata.CacheLocations);
+				modelCacheManager.Clear();
 				if (!FileUtils.DumpDirectory(location, null, 10, reCreateDir))
 				{
 					isDumpSuccessful = false;
@@ -294,7 +294,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 					// Close the client
 					if (downloadProxy != null)
 					{
-						((IDisposable)downloadProxy).Dispose();
+						downloadProxy.Dispose();
 						downloadProxy = null;
 					}
 				}
@@ -355,7 +355,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 				var modelMap = new ModelDataResourceMap();
 
 				var operationGuid = Guid.NewGuid().ToString();
-				var sessionToken = new ServiceModelSessionToken(modelIdentity, (pacUsername), (PacAuth.Instance.OxygenUserId), (PacAuth.Instance.OxygenAccessToken), (Environment.MachineName), (operationGuid), null, null, cacheMetadata.ProjectGuid);
+				var sessionToken = new ServiceModelSessionToken(modelIdentity, pacUsername, PacAuth.Instance.OxygenUserId, PacAuth.Instance.OxygenAccessToken, Environment.MachineName, operationGuid, null, null, cacheMetadata.ProjectGuid);
 
 				fetcherObjContext.GetLogger().Info("Calling BeginReadData");
 				fetcherObjContext.GetLogger().Info(new Dictionary<string, object>() { { "ModelGuid", modelIdentity.IdentityGUID.GUID }, { "OperationGuid", sessionToken.OperationGUID } });
@@ -417,7 +417,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 				var modelMap = new ModelDataResourceMap();
 
 				var operationGuid = Guid.NewGuid().ToString();
-				var sessionToken = new ServiceModelSessionToken(modelIdentity, (pacUsername), (PacAuth.Instance.OxygenUserId), (PacAuth.Instance.OxygenAccessToken), (Environment.MachineName), (operationGuid), null, null, projectGuid);
+				var sessionToken = new ServiceModelSessionToken(modelIdentity, pacUsername, PacAuth.Instance.OxygenUserId, PacAuth.Instance.OxygenAccessToken, Environment.MachineName, operationGuid, null, null, projectGuid);
 				try
 				{
 					// Read the data from RS with server HUD notification
@@ -464,7 +464,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 				try
 				{
 					//Ask Client serive to stop the HUD notification
-					ServiceModelSessionToken sessionToken = new ServiceModelSessionToken(modelIdentity, (pacUsername), (PacAuth.Instance.OxygenUserId), (PacAuth.Instance.OxygenAccessToken), (Environment.MachineName), (Guid.NewGuid().ToString()), null, null, projectGuid);
+					ServiceModelSessionToken sessionToken = new ServiceModelSessionToken(modelIdentity, pacUsername, PacAuth.Instance.OxygenUserId, PacAuth.Instance.OxygenAccessToken, Environment.MachineName, Guid.NewGuid().ToString(), null, null, projectGuid);
 					fetcherObjContext.GetLogger().Info("Calling EndReadData");
 					fetcherObjContext.GetLogger().Info(new Dictionary<string, object>() { { "ModelGuid", sessionToken.ModelIdentity.IdentityGUID.GUID }, { "OperationGuid", sessionToken.OperationGUID } });
 
@@ -494,7 +494,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 			}
 		}
 
-		private ModelDataResourceMap BeginReadDataSafely(ICacheModelManager pacCacheManager, ModelIdentity modelIdentity, CacheModelMetadata cacheMetadata, out ModelDataAccessToken accessToken)
+		private ModelDataResourceMap BeginReadDataSafely(ICacheModelManager modelCacheManager, ModelIdentity modelIdentity, CacheModelMetadata cacheMetadata, out ModelDataAccessToken accessToken)
 		{
 			// Download resources asked by client
 			int localVersion;
@@ -506,17 +506,17 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 			using (var clientProxy = PacUtils.BuildBufferedClientProxy())
 			{
 				var operationGuid = Guid.NewGuid().ToString();
-				var sessionToken = new ServiceModelSessionToken(modelIdentity, (pacUsername), (PacAuth.Instance.OxygenUserId), (PacAuth.Instance.OxygenAccessToken), (Environment.MachineName), (operationGuid), null, null, cacheMetadata.ProjectGuid);
+				var sessionToken = new ServiceModelSessionToken(modelIdentity, pacUsername, PacAuth.Instance.OxygenUserId, PacAuth.Instance.OxygenAccessToken, Environment.MachineName, operationGuid, null, null, cacheMetadata.ProjectGuid);
 
 				resourceMap = new ModelDataResourceMap();
 
 				//At the first time PAC pulls down from the server, the modelVer version is -1;
 				//otherwise the modelVer is set to the version of the PAC cache.
 				beginModelVer = pacFirstModelVer;
-				if (pacCacheManager.LatestVersion != null)
+				if (modelCacheManager.LatestVersion != null)
 				{
-					localVersion = pacCacheManager.LatestVersion.Version.Version;
-					latestEpisodeGuid = pacCacheManager.LatestVersion.HistoryCheckInfo.LatestEpisodeGuid;
+					localVersion = modelCacheManager.LatestVersion.Version.Version;
+					latestEpisodeGuid = modelCacheManager.LatestVersion.HistoryCheckInfo.LatestEpisodeGuid;
 					beginModelVer = new ModelVersion(new VersionNumber(localVersion), new ModelHistoryCheckInfo(latestEpisodeGuid, sPreIntroductionClientModelId));
 				}
 
@@ -579,13 +579,12 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 				{
 					try
 					{
-						Action todo = null;
 						var resourceInfo = kvp.Key;
 						string resourceFileName = resourceInfo.ResourceFileName;
 						var locationsThatNeedFile = cacheMetadata.GetCacheModelResourceLocations(resourceFileName);
 
 						var operationGuid = Guid.NewGuid().ToString();
-						var sessionToken = new ServiceModelSessionToken(modelIdentity, (pacUsername), (PacAuth.Instance.OxygenUserId), (PacAuth.Instance.OxygenAccessToken), (Environment.MachineName), (operationGuid), null, null, cacheMetadata.ProjectGuid);
+						var sessionToken = new ServiceModelSessionToken(modelIdentity, pacUsername, PacAuth.Instance.OxygenUserId, PacAuth.Instance.OxygenAccessToken, Environment.MachineName, operationGuid, null, null, cacheMetadata.ProjectGuid);
 
 						// A duplicate resource key throws here and lands in the catch below. So
 						// does an empty location list at the next index.
@@ -604,7 +603,7 @@ namespace Autodesk.RevitServer.Client.Accelerator.Core
 							// task gets its own resourceInfo, locations and session token. The
 							// child logging context is created when the task runs, not when it is
 							// queued.
-							taskList.Add(todo = () => resourcesFetched[resourceInfo] =
+							taskList.Add(() => resourcesFetched[resourceInfo] =
 									Fetch(locationsThatNeedFile, sessionToken, accessToken, resourceInfo, episodeGuid, fetcherObjContext.CreateChildContext()));
 						}
 						else
