@@ -27,7 +27,7 @@ done
 exec 9>&-
 
 dotnet build Backend.sln -c Release -nologo -v q || exit 1
-# The Files web service (part 004) on 127.0.0.1:5044, for its client tests.
+# The Files web service on 127.0.0.1:5044, for its client tests.
 if ! (echo > /dev/tcp/127.0.0.1/5044) 2>/dev/null; then
   bash Autodesk.Social/start.sh || exit 1
   started=($(cat .servers/files/pids))

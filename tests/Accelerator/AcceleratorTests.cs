@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Accelerator
 {
-    /// <summary>The jobs of the accelerator's start (issue 6), against the running program.</summary>
+    /// <summary>The accelerator's start, tested against the running program.</summary>
     public class AcceleratorTests
     {
         [Fact]

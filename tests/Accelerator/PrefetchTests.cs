@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests.Accelerator
 {
     /// <summary>
-    /// The accelerator's prefetching (issue 7's 008 part): the program, fed OpenModel activities, keeps its cache of a
+    /// The accelerator's prefetching: the program, fed OpenModel activities, keeps its cache of a
     /// model in step with the model-server stand-in (hosted here, over a folder of versions).
     /// </summary>
     public sealed class PrefetchTests : IDisposable
